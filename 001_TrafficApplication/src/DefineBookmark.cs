@@ -45,10 +45,10 @@ namespace TrafficApplication
 			shortcutComboBox.ValueMember = "Value";
 
 			// if text/combo box is being edited, don't let the form lose the focus
-			addClass(nameTextBox, 1);
+			AddFocusGroupItem(nameTextBox, 1);
 			// combo box must have these entries to gain the focus while being edited!
-			addClass(shortcutComboBox, 1);
-			addClass(homeCheckBox, 1);
+			AddFocusGroupItem(shortcutComboBox, 1);
+			AddFocusGroupItem(homeCheckBox, 1);
 			// wee need to take over the control of this from the form
 			// ControlsEx will do this automatically but for customised ListBox and DropDown controls
 			// we have to do it ourselves.

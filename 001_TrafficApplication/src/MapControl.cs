@@ -314,25 +314,25 @@ namespace TrafficApplication
 				// drawn.
 				if(entity.BoundaryRectangle.IsIn(playWindow)){
 					switch(entity.Type){
-						case EntityType.REGIONID:
+						case EntityType.REGION:
 							DrawRegions(b,entity);
 							break;
-						case EntityType.MAJORROADID:
-						case EntityType.MINORROADID:
-						case EntityType.RUNWAYID:
+						case EntityType.HIGHWAY_PRIMARY:
+						case EntityType.HIGHWAY_SECONDARY:
+						case EntityType.HIGHWAY_TERTIARY:
 							DrawLines(b,entity);
 							break;
-						case EntityType.JUNCTIONID:
+						case EntityType.SYMBOL_ROAD_EXIT:
 							DrawJunction(b,entity);
 							break;
-						case EntityType.CAPTION_US_ID:
-						case EntityType.CAPTION_STATE_ID:
+						case EntityType.SYMBOL_REGION_NAME:
+						case EntityType.SYMBOL_HIGHWAY_PRIMARY:
 							DrawCaption(b,entity);
 							break;
-						case EntityType.HIGHWAY_INTERSTATE_ID:
+						case EntityType.SYMBOL_INTERSTATE:
 							DrawInterstateHighway(b,entity);
 							break;
-						case EntityType.HIGHWAY_US_ID:
+						case EntityType.SYMBOL_US_HIGHWAY:
 							DrawUSHighway(b, entity);
 							break;
 						default:
@@ -740,6 +740,11 @@ namespace TrafficApplication
 		/// Flag indicating whether incidents are being drawn or not.
 		/// </summary>
 		private bool incidentsBlinkOn;
+
+		/// <summary>
+		/// Set by the form while it is not the active window.
+		/// </summary>
+		internal bool disableKeys;
 		
 		#endregion
 
@@ -759,6 +764,8 @@ namespace TrafficApplication
 			// This call is required by the Windows.Forms Designer.
 			InitializeComponent();
 			BackColor = ColorIndex.Colors[3];
+			// The form handles the keys, so the map must not take the keyboard focus.
+			SetStyle(ControlStyles.Selectable, false);
 
 			//Timer initialization
 			incidentTimer.Interval = 1000;

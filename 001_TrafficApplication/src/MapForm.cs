@@ -124,7 +124,7 @@ namespace TrafficApplication
         private Map readMapFile() 
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string appData = Path.GetDirectoryName(assembly.GetName().CodeBase);
+            string appData = Path.GetDirectoryName(new Uri(assembly.GetName().CodeBase).LocalPath);
             string name = Path.Combine( appData, "map.bin" );
                 
             Map map = null;
@@ -149,7 +149,7 @@ namespace TrafficApplication
         private void writeMapFile( byte[] mapData )
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string appData = Path.GetDirectoryName(assembly.GetName().CodeBase);
+            string appData = Path.GetDirectoryName(new Uri(assembly.GetName().CodeBase).LocalPath);
             string name = Path.Combine( appData, "map.bin" );
 
             // OpenOrCreate does not truncate, so a shorter new map leaves trailing bytes from the
@@ -479,7 +479,7 @@ namespace TrafficApplication
         {
             incidents = new PalmIncidentDataSegment( segment );
             
-            map.Incidents = incidents;
+            map.IncidentData = incidents;
 
         }
 
@@ -508,7 +508,7 @@ namespace TrafficApplication
 
                     if ( security.getPrivateKey( messageBuilder ) )
                     {
-                        comms.QueueRequest( messageBuilder.getMessage(), CommsHandler.RequestType.Customer, false );
+                        comms.QueueRequest( messageBuilder.getMessage(), CommsHandler.RequestType.Response, false );
                     }
                     else
                         MessageBox.Show( "Failed generating response" );
@@ -616,7 +616,7 @@ namespace TrafficApplication
         {
             // Any key character is looked up as a bookmark shortcut; characters that match no
             // bookmark give null, which gotoBookmark ignores.
-            MapBookmark bookmark = (MapBookmark)BookmarkManager.getManager().myBookmarkAt( e.KeyChar );
+            MapBookmark bookmark = (MapBookmark)BookmarkManager.getManager().GetAssociatedShortcutKey( e.KeyChar );
             gotoBookmark( bookmark );
             
             base.OnKeyPress(e);
@@ -763,6 +763,32 @@ namespace TrafficApplication
             }
         }
 
+        /// <summary>
+        /// Adds a bookmark for the shown map at the current centre and zoom level. An empty name
+        /// adds nothing; a name already used on this map is told to the user and adds nothing.
+        /// The chosen shortcut key is taken from any other bookmark that holds it.
+        /// </summary>
+        private void setHomeCity()
+        {
+            BookmarkManager manager = BookmarkManager.getManager();
+            DefineBookmark form = new DefineBookmark( Bookmark.MAX_NAME_LENGTH, manager.GetAvailableShortcuts() );
+
+            if ( form.ShowDialog() != DialogResult.OK || form.BookmarkName == string.Empty )
+                return;
+
+            USMapSupport.Point centre = this.map.CenterLocation;
+            MapBookmark bookmark = new MapBookmark( form.BookmarkName, this.map.MapId, this.map.ZoomLevel, centre.X, centre.Y, -1, form.MakeDefault );
+
+            if ( !manager.add( bookmark ) )
+            {
+                MessageBox.Show( "A bookmark named " + form.BookmarkName + " already exists for this map." );
+                return;
+            }
+            manager.setShortcut( bookmark.getName(), form.ShortcutKey );
+            manager.save();
+            updateMyMapMenu();
+        }
+
         private void gotoBookmark( MapBookmark bookmark ) 
         {
             if ( bookmark != null )
@@ -773,7 +799,7 @@ namespace TrafficApplication
                     mainMenu_MenuZoomOut.Enabled = false;
                     mainMenu_MenuZoomIn.Enabled = true;
                 }
-                this.map.SetCenterAndZoom( bookmark.X, bookmark.Y, bookmark.ZoomLevel );
+                this.map.Configure( bookmark.X, bookmark.Y, bookmark.ZoomLevel );
             }
         }
 
@@ -782,6 +808,14 @@ namespace TrafficApplication
         #endregion
 
         #region internal helper methods
+        /// <summary>
+        /// the regular-interval refresh: a silent incident refresh, like the startup one
+        /// </summary>
+        private void timerFired( object sender, EventArgs e )
+        {
+            doRefresh( string.Empty, true );
+        }
+
         private void configureCommsFromPreferences()
         {
             if ( preferences.RegularRefresh )
@@ -814,7 +848,7 @@ namespace TrafficApplication
                     MessageResponseSegment2 response = new MessageResponseSegment2( text, 0 );
                     messageBuilder.WriteSegment( response );
                 }
-                comms.QueueRequest( messageBuilder.getMessage(), text==string.Empty ? CommsHandler.RequestType.Incident : CommsHandler.RequestType.Customer, silentFail );
+                comms.QueueRequest( messageBuilder.getMessage(), text==string.Empty ? CommsHandler.RequestType.Refresh : CommsHandler.RequestType.Response, silentFail );
             }
         }
 
@@ -859,6 +893,14 @@ namespace TrafficApplication
             }
         }
 
+        /// <summary>
+        /// whether a map is shown; without one no zoom is possible
+        /// </summary>
+        private bool b()
+        {
+            return this.map.MapId != Map.EMPTY_MAP_ID;
+        }
+
         private void menuZoomEnable() 
         {
             this.mainMenu_MenuZoomIn.Enabled  = b() && this.map.CanZoomIn();
@@ -877,7 +919,7 @@ namespace TrafficApplication
             if ( mapData != null && mapData.GetId() != -1 )
             {
                 this.noCityLabel.Visible = false;
-                this.map.TheMap = mapData;
+                this.map.MapSource = mapData;
                 this.map.Visible = true;
                 filterMenu( true );
                 // The market id is saved with the security settings, so the next key request and
@@ -895,11 +937,11 @@ namespace TrafficApplication
                 {
                     // The view is reset before moving to the home bookmark so the bookmark
                     // position is applied from a known state.
-                    map.ResetView();
+                    map.ResetZoom();
                     gotoBookmark(home);
                 }
                 else
-                    map.ResetView();
+                    map.ResetZoom();
 
             }
             else

@@ -51,14 +51,14 @@ namespace TrafficApplication
 			DoUI();
 			// Number 1 groups controls on the Auto Refresh tab, 2 those on the Proxy tab; the tab
 			// control belongs to both.
-			SetNavMapping(_morningCheckBox, 1);
-			SetNavMapping(_eveningCheckBox, 1);
-			SetNavMapping(_intervalComboBox, 1);
-			SetNavMapping(_tabControl, 1);
-			SetNavMapping(_useProxyCheckBox, 2);
-			SetNavMapping(_proxyServerTextBox, 2);
-			SetNavMapping(_proxyServerPortTextBox, 2);
-			SetNavMapping(_tabControl, 2);
+			AddFocusGroupItem(_morningCheckBox, 1);
+			AddFocusGroupItem(_eveningCheckBox, 1);
+			AddFocusGroupItem(_intervalComboBox, 1);
+			AddFocusGroupItem(_tabControl, 1);
+			AddFocusGroupItem(_useProxyCheckBox, 2);
+			AddFocusGroupItem(_proxyServerTextBox, 2);
+			AddFocusGroupItem(_proxyServerPortTextBox, 2);
+			AddFocusGroupItem(_tabControl, 2);
 		}
 
 		/// <summary>

@@ -20,8 +20,8 @@ namespace TrafficApplication
 		public SupportForm()
 		{
 			InitializeComponent();
-			SetNavMapping(this._linkHandango, 1);
-			SetNavMapping(this.linkLabel1, 1);
+			AddFocusGroupItem(this._linkHandango, 1);
+			AddFocusGroupItem(this.linkLabel1, 1);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -142,7 +142,7 @@ namespace TrafficApplication {
 		public static string GetFullPath(string fileName)
 		{
 			Assembly asm = Assembly.GetExecutingAssembly();
-			string path = Path.GetDirectoryName(asm.GetName().CodeBase);
+			string path = Path.GetDirectoryName(new Uri(asm.GetName().CodeBase).LocalPath);
 			return Path.Combine(path, fileName);
 		}
 

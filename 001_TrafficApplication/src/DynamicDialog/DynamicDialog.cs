@@ -198,7 +198,7 @@ namespace TrafficApplication.DynamicDialog
 			// Adding a second item with the same id throws.
 			hash_.Add( item.ItemId,text );
 
-			Add( text );
+			AddFocusGroupItem( text, 1 );
 		}
 		
 		private void AddText( TrafficComms.Item item ){
@@ -252,7 +252,7 @@ namespace TrafficApplication.DynamicDialog
 			// Selection is set after the box is added so the data source binding is in place.
 			box.SelectedValue = dialogItem.SelectedItem;
 
-			Add( box );
+			AddFocusGroupItem( box, 1 );
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using TrafficComms;
-using USMapSupport.DynamicUI;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -82,11 +81,11 @@ namespace TrafficApplication.DynamicDialog
 
         /// <summary>
         /// The message must be set before AnyRefreshUI reads its items. OnFinished runs last
-        /// because it needs responseLookup filled.
+        /// because it needs hash_ filled.
         /// </summary>
         public SubscribeDialog(MessageSegment2 segment) : this()
         {
-            message = segment;
+            segment_ = segment;
             AnyRefreshUI();
             OnFinished();
         }
@@ -98,13 +97,13 @@ namespace TrafficApplication.DynamicDialog
         /// </summary>
         private void OnFinished()
         {
-            ChoiceItem ci = (ChoiceItem)message.GetItem(0);
+            ChoiceItem ci = (ChoiceItem)segment_.GetItem(0);
             if (ci.Options.Count > 0)
             {
                 Option o = (Option) ci.Options[0];
                 MessageBox.Show(o.Title, "Subscription Problem");
                 // set focus
-                Control c = (Control) responseLookup[o.Id];
+                Control c = (Control) hash_[o.Id];
                 // If the control is not a direct child of any page, GetTabIndex returns -1 and the
                 // first page is shown instead.
                 int tab = GetTabIndex(c);
@@ -127,7 +126,7 @@ namespace TrafficApplication.DynamicDialog
 
         /// <summary>
         /// Each number is the message item id for that field, and the last argument is the page
-        /// index passed to DeactivateTab. responseLookup.Add throws on a duplicate key, so every id
+        /// index passed to AddFocusGroupItem. hash_.Add throws on a duplicate key, so every id
         /// must be unique and this method must run only once. The city visibility update follows
         /// the plan combo so it sees the plan that was preloaded.
         /// </summary>
@@ -157,40 +156,40 @@ namespace TrafficApplication.DynamicDialog
 
         private void SetEditControl(int id, ControlsEx.TextBoxEx ctl, int tabPageId)
         {
-            EditItem ei = (EditItem) message.GetItem(id);
+            EditItem ei = (EditItem) segment_.GetItem(id);
             ctl.Text = ei.Text;
-            responseLookup.Add(id, ctl);
+            hash_.Add(id, ctl);
             ctl.FocusProvider = this;
             // setup events
-            DeactivateTab(ctl, tabPageId);
+            AddFocusGroupItem(ctl, tabPageId);
         }
 
         private void SetCbControl(int id, ControlsEx.ComboBoxEx cb, int tabPageId)
         {
-            SingleChoiceItem sci = (SingleChoiceItem) message.GetItem(id);
+            SingleChoiceItem sci = (SingleChoiceItem) segment_.GetItem(id);
             cb.DataSource = sci;
             cb.DisplayMember = "Title";
             cb.ValueMember = "Id";
             // SelectedValue matches against ValueMember "Id". For that reason it is set only after
             // DataSource and ValueMember are in place.
             cb.SelectedValue = sci.SelectedItem;
-            responseLookup.Add(id, cb);
+            hash_.Add(id, cb);
             cb.FocusProvider = this;
             // setup events
-            DeactivateTab(cb, tabPageId);
+            AddFocusGroupItem(cb, tabPageId);
         }
 
         private void SetMultiSelectControl(int id, ControlsEx.MultiSelectControl mc, int tabPageId)
         {
-            ChoiceItem ci = (ChoiceItem) message.GetItem(id);
+            ChoiceItem ci = (ChoiceItem) segment_.GetItem(id);
             foreach(Option o in ci.GetList())
             {
                 mc.AddItem(o.Title, o.Selected);
             }
-            responseLookup.Add(id, mc);
+            hash_.Add(id, mc);
             mc.FocusProvider = this;
             // setup events
-            DeactivateTab(mc, tabPageId);
+            AddFocusGroupItem(mc, tabPageId);
         }
         /// <summary>
         /// Clean up any resources being used.
@@ -750,7 +749,7 @@ namespace TrafficApplication.DynamicDialog
             {
                 if (ValidateTabPage(dynamicDialogControl1.SelectedIndex))
                 {
-                    finalResponse = message.OKCommand.Id;
+                    finalResponse = segment_.OKCommand.Id;
                     getToDaddyModeOn = false;
                     DialogResult = DialogResult.OK;
                     Close();
@@ -761,7 +760,7 @@ namespace TrafficApplication.DynamicDialog
                 // last page
                 if (ValidateTabPage(dynamicDialogControl1.SelectedIndex))
                 {
-                    finalResponse = message.OKCommand.Id;
+                    finalResponse = segment_.OKCommand.Id;
                     getToDaddyModeOn = true;
                     DialogResult = DialogResult.OK;
                     Close();
@@ -782,7 +781,7 @@ namespace TrafficApplication.DynamicDialog
         /// </summary>
         private void cancelButton_Click(object sender, System.EventArgs e)
         {
-            finalResponse = message.CancelCommand.Id;
+            finalResponse = segment_.CancelCommand.Id;
             DialogResult = DialogResult.Cancel;
             Close();
         }
@@ -965,9 +964,9 @@ namespace TrafficApplication.DynamicDialog
         {
             get
             {
-                EditItem ei = (EditItem) message.GetItem(1);
+                EditItem ei = (EditItem) segment_.GetItem(1);
                 ei.Text = getToDaddyModeOn ? "y" : "n";
-                return message.GetResponse(finalResponse);
+                return segment_.GetResponse(finalResponse);
             }
         }
 
@@ -983,7 +982,7 @@ namespace TrafficApplication.DynamicDialog
         private void ShowTabPage(int tabNumber)
         {
             dynamicDialogControl1.SelectedIndex = tabNumber;
-            DeactivateTab(tabNumber);
+            SetInitialFocus(tabNumber);
         }
 
         #endregion
