@@ -174,9 +174,12 @@ namespace TrafficApplication
 		}
 		#endregion
 
+		/// <summary>
+		/// Closing the dialog accepts it; an empty name is left for the caller to refuse.
+		/// </summary>
 		private void DefineBookmark_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-
+			this.DialogResult = DialogResult.OK;
 		}
 	}
 }

@@ -215,6 +215,7 @@ namespace TrafficApplication
 				_preferences.ProxyHTTPPort = _proxyServerPortTextBox.Text;
 			}
 			_preferences.Save();
+			this.DialogResult = DialogResult.OK;
 		}
 
 		private bool ValidateProxy(TextBox tb)

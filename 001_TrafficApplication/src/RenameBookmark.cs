@@ -92,7 +92,7 @@ namespace TrafficApplication
 
 		/// <summary>
 		/// Blocks every close while the text is empty or only spaces, so the dialog cannot be
-		/// dismissed without a name.
+		/// dismissed without a name; closing it with a name accepts it.
 		/// </summary>
 		private void RenameBookmark_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
@@ -101,6 +101,8 @@ namespace TrafficApplication
                 MessageBox.Show("You must enter a bookmark name.");
 				e.Cancel = true;
 			}
+			else
+				this.DialogResult = DialogResult.OK;
 		}
 	}
 }

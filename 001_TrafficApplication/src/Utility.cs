@@ -17,6 +17,7 @@ namespace TrafficApplication {
 		private static readonly byte[] sSalt = System.Text.Encoding.ASCII.GetBytes("APP_DEVICE_ID_SALT");
 		private static int sMaxRecordStoreSize = 0;
 
+		[StructLayout(LayoutKind.Sequential)]
 		public class ProcessInfo
 		{
 			public IntPtr hProcess;
