@@ -230,6 +230,8 @@ namespace TrafficApplication
 				// location.
 				location.MoveRelative(dx, dy);
 				playWindow.MoveRelative(dx, dy);
+				// The drawer was given the window before it moved.
+				drawer.Init(scaleX, scaleY, playWindow);
 			}
 		} //end KeepWithinBounds
 
@@ -271,7 +273,7 @@ namespace TrafficApplication
 					newWidth = usWidth;
 					newHeight = usWidth * cHeight / cWidth;
 				}//we have the new height and widths				
-				playWindow.Set(newHeight, centrePoint.X - newWidth/2, centrePoint.Y - newHeight/2, newWidth);
+				playWindow.Set(centrePoint.Y + newHeight/2, centrePoint.X - newWidth/2, centrePoint.Y - newHeight/2, centrePoint.X + newWidth/2);
 			} else {
 				int width = 0, height = 0;
 				//We are at some scale then...

@@ -78,10 +78,10 @@ namespace TrafficApplication
         {
             this.InitializeComponent();
 
-            // The control is sized to the whole form before any map is loaded; changeMap later
+            // The control is sized to the form's client area before any map is loaded; changeMap later
             // only toggles its visibility.
             map = new MapControl();
-            map.Size = this.Size;
+            map.Size = this.ClientSize;
             map.IncidentClicked += new MapControl.IncidentClickedEventHandler( IncidentClicked );
 
             // Comms events are wired before any request can be queued, so the first refresh from

@@ -44,8 +44,6 @@ namespace TrafficApplication
 			this.messages = messages;
 			this.indices = indices;
 			this.InitializeComponent();
-
-			this.Size = new System.Drawing.Size(200, 130);
 		}
 
 
