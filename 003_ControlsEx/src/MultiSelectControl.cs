@@ -70,10 +70,11 @@ namespace ControlsEx
 			this.panel2.Height += itemCheckBox.Height;
 
 			// Scroll range is the part of panel2 that does not fit; e.g. 10 items (200px) in a
-			// 120px control gives 80, Maximum 100 with LargeChange 20.
+			// 120px control gives 80, Maximum 100 with LargeChange 20. Items that all fit leave the
+			// range at 0 to 20, so the list is not scrolled away from its top.
 			int maxScrollValue = this.panel2.Height - this.Height;
 			this.vScrollBar1.Enabled = maxScrollValue > 0;
-			this.vScrollBar1.Maximum = maxScrollValue + MultiSelectControl.ITEM_HEIGHT;
+			this.vScrollBar1.Maximum = Math.Max(maxScrollValue, 0) + MultiSelectControl.ITEM_HEIGHT;
 
 			this.itemList.Add(itemCheckBox);
 		}

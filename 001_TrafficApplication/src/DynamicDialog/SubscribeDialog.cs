@@ -526,6 +526,8 @@ namespace TrafficApplication.DynamicDialog
             this.dynamicDialogControl1.Location = new System.Drawing.Point(0, 0);
             this.dynamicDialogControl1.SelectedIndex = 0;
             this.dynamicDialogControl1.Size = new System.Drawing.Size(240, 216);
+            // The tabs sit below the 188-pixel panel, as on the handheld, so the wizard's pages show whole.
+            this.dynamicDialogControl1.Alignment = System.Windows.Forms.TabAlignment.Bottom;
             this.dynamicDialogControl1.SelectedIndexChanged += new System.EventHandler(this.dynamicDialogControl1_SelectedIndexChanged);
             // 
             // tabPage1
