@@ -586,7 +586,9 @@ namespace TrafficApplication
 
                 if ( result == DialogResult.Cancel )
                 {
-                    Close();
+                    // Closed once loading is over: a form closed while it loads cannot finish
+                    // showing under Mono.
+                    BeginInvoke( new MethodInvoker( Close ) );
                     killed = true;
                 }
                 else

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Traffic.Tests
+{
+    /// <summary>
+    /// Drives the program's forms: reaches private members, answers modal dialogs as they open,
+    /// pumps the message loop, and clears the files the program keeps beside its assembly.
+    /// </summary>
+    public static class Ui
+    {
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public static object Get(object target, string name)
+        {
+            Type type = target.GetType();
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, Any | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return field.GetValue(target);
+                PropertyInfo property = type.GetProperty(name, Any | BindingFlags.DeclaredOnly);
+                if (property != null)
+                    return property.GetValue(target, null);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        public static T Get<T>(object target, string name)
+        {
+            return (T)Get(target, name);
+        }
+
+        public static object Call(object target, string name, params object[] args)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+                foreach (MethodInfo method in type.GetMethods(Any | BindingFlags.DeclaredOnly))
+                    if (method.Name == name && method.GetParameters().Length == args.Length)
+                        try
+                        {
+                            return method.Invoke(target, args);
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            throw e.InnerException;
+                        }
+            throw new MissingMethodException(target.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// Clicks a menu item or control kept in a private field.
+        /// </summary>
+        public static void Click(object form, string field)
+        {
+            object item = Get(form, field);
+            if (item is MenuItem)
+                ((MenuItem)item).PerformClick();
+            else
+                Call(item, "OnClick", EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Runs the answer on the next form of the type that is shown, while the caller's modal
+        /// loop runs; Texts collects the text of every message box closed by AnswerMessageBoxes.
+        /// </summary>
+        public static void When<T>(Action<T> answer) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open is T && open.Visible)
+                    {
+                        timer.Stop();
+                        timer.Dispose();
+                        answer((T)open);
+                        return;
+                    }
+            };
+            timer.Start();
+        }
+
+        public static List<string> MessageBoxes = new List<string>();
+
+        /// <summary>
+        /// Closes every message box that opens from now on, keeping its text.
+        /// </summary>
+        public static void AnswerMessageBoxes()
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open.GetType().Name.Contains("MessageBox") && open.Visible)
+                    {
+                        string text = "";
+                        foreach (Control c in open.Controls)
+                            text += c.Text;
+                        MessageBoxes.Add(text + (string)Get(open, "msgbox_text"));
+                        open.Close();
+                        return;
+                    }
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Pumps the message loop until the condition holds; false after the timeout.
+        /// </summary>
+        public static bool Until(Func<bool> condition, int milliseconds = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static string AppFolder
+        {
+            get { return Path.GetDirectoryName(new Uri(typeof(TrafficApplication.MapForm).Assembly.CodeBase).LocalPath); }
+        }
+
+        /// <summary>
+        /// Removes the stored settings, key, bookmarks and map, and stores preferences that send
+        /// every request to the given loopback port, with no refresh of their own.
+        /// </summary>
+        public static void FreshStart(int port = 9)
+        {
+            foreach (string name in new[] { "Settings", "Security", "bookmarks", "map.bin" })
+                File.Delete(Path.Combine(AppFolder, name));
+            TrafficApplication.Preferences preferences = new TrafficApplication.Preferences();
+            preferences.StartupRefresh = false;
+            preferences.RegularRefresh = false;
+            preferences.UseProxy = true;
+            preferences.ProxyServer = "127.0.0.1";
+            preferences.ProxyHTTPPort = port.ToString();
+            preferences.ShowDisclaimer = false;
+            preferences.Save();
+        }
+    }
+}
