@@ -56,8 +56,8 @@ namespace Traffic.Tests
                 support.Close();
             }
 
-            using (MapForm form = new MapForm())
-                Ui.Click(form, "mainMenu_MenuHelp");
+            using (Program.Running app = new Program.Running(new MapForm()))
+                Ui.Click(app.Form, "mainMenu_MenuHelp");
         }
     }
 }

@@ -20,8 +20,9 @@ namespace Traffic.Tests
             preferences.Save();
 
             string shown = null;
-            using (MapForm form = new MapForm())
+            using (Program.Running app = new Program.Running(new MapForm()))
             {
+                MapForm form = app.Form;
                 Ui.When<LegalNotice>(notice =>
                 {
                     shown = Ui.Get<TextBox>(notice, "tbText").Text;
@@ -37,7 +38,6 @@ namespace Traffic.Tests
                 Assert.Equal("Change City", Ui.Get<MenuItem>(form, "mainMenu_Refresh").Text);
                 Assert.False(Ui.Get<MenuItem>(form, "mainMenu_MenuZoomIn").Enabled);
                 Assert.False(Ui.Get<MenuItem>(form, "mainMenu_MenuMyMapSetHome").Enabled);
-                form.Close();
             }
 
             preferences.Load();
@@ -53,8 +53,9 @@ namespace Traffic.Tests
             preferences.ShowDisclaimer = true;
             preferences.Save();
 
-            using (MapForm form = new MapForm())
+            using (Program.Running app = new Program.Running(new MapForm()))
             {
+                MapForm form = app.Form;
                 Ui.When<LegalNotice>(notice => Ui.Click(notice, "miDecline"));
                 form.Show();
                 Ui.Until(() => form.IsDisposed || !form.Visible, 3000);

@@ -1,0 +1,139 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using TrafficApplication;
+using TrafficComms;
+using TrafficComms.Incident;
+using Xunit;
+
+namespace Traffic.Tests
+{
+    /// <summary>
+    /// J2 incident refresh, J3 change city, J4 re-register, through the main form and
+    /// CommsHandler against a loopback server.
+    /// </summary>
+    public class CommsTests
+    {
+        [Fact]
+        public void RefreshDrawsTheIncidentsOfTheShownCity()
+        {
+            using (LoopbackServer server = new LoopbackServer())
+            {
+                server.Reply(Program.Incidents(Program.Sensor(1, 20, 15000, 10000, "Slow"), Program.Info(2, 15010, 10010, "Main Rd", "Crash")));
+                using (Program.Running app = Program.Start(server, Program.City()))
+                {
+                    MapForm form = app.Form;
+                    Ui.Click(form, "mainMenu_Refresh");
+                    Assert.True(Ui.Until(() => Ui.Get(Program.Map(form), "incidentData") != null));
+
+                    PalmIncidentDataSegment shown = Ui.Get<PalmIncidentDataSegment>(Program.Map(form), "incidentData");
+                    Assert.Equal(2, shown.Incidents.Count);
+                    Assert.Equal("Crash", ((MCInfoIncident)shown.Incidents[1]).Description);
+                    Assert.True(Ui.Get<MenuItem>(form, "mainMenu_MenuMenu").Enabled);
+
+                    // An incident refresh is sent plain, with the key segment naming the market.
+                    Assert.False(server.Wrapped[0]);
+                    BigEndianBinaryReader key = new BigEndianBinaryReader(new MemoryStream(server.Segments(0)[9]));
+                    key.ReadUTF(); key.ReadUTF(); key.ReadUTF();
+                    Assert.Equal(7, key.ReadInt32());
+                }
+            }
+        }
+
+        [Fact]
+        public void AFailedRefreshIsReportedUnlessSilent()
+        {
+            using (Form caller = new Form())
+            {
+                IntPtr handle = caller.Handle;
+                CommsHandler comms = new CommsHandler(caller);
+                ArrayList errors = new ArrayList();
+                comms.RequestError += delegate { errors.Add(comms.CommsError); };
+                // Nothing listens on port 9 here.
+                comms.ConfigureProxy(true, "127.0.0.1", "9");
+                comms.QueueRequest(new MessageBuilder().getMessage(), CommsHandler.RequestType.Refresh, false);
+                comms.QueueRequest(new MessageBuilder().getMessage(), CommsHandler.RequestType.Refresh, true);
+
+                Assert.True(Ui.Until(() => errors.Count == 2));
+                comms.Exit();
+                Assert.False(((CommsErrorEventArgs)errors[0]).SilentFail);
+                Assert.True(((CommsErrorEventArgs)errors[1]).SilentFail);
+                Assert.False(comms.RequestInProgress);
+            }
+        }
+
+        [Fact]
+        public void ChangeCityShowsTheChosenMapAndKeepsItForTheNextStart()
+        {
+            using (LoopbackServer server = new LoopbackServer())
+            {
+                server.Reply(new DialogBytes().Single(1, "City", 0, "Springfield", "Rivertown").Segment("Change City", TrafficComms.Message.MessageServiceMapResponse));
+                MapFileBuilder chosen = Program.City();
+                chosen.Id = 2;
+                server.Reply(new RawSegment(12, chosen.Build()), Program.Key("RIV", "K-RIV"));
+
+                using (Program.Running app = Program.Start(server, null))
+                {
+                    MapForm form = app.Form;
+                    Assert.Equal("Change City", Ui.Get<MenuItem>(form, "mainMenu_Refresh").Text);
+                    Ui.When<TrafficApplication.DynamicDialog.DynamicDialog>(dialog =>
+                    {
+                        foreach (Control c in dialog.Controls)
+                            if (c is ComboBox)
+                                ((ComboBox)c).SelectedIndex = 1;
+                        Ui.Click(dialog, "miOK");
+                    });
+                    Ui.Click(form, "mainMenu_Refresh");
+                    Assert.True(Ui.Until(() => Program.Map(form).MapId == 2));
+
+                    // The request asked for the dialog; the answer chose the second city and was
+                    // sent wrapped.
+                    string name;
+                    bool ok;
+                    Assert.True(server.Wrapped[1]);
+                    Assert.Equal("1", Program.Answers(server.Segments(1)[MessageResponseSegment2.nSEGMENT_IDENTITY], out name, out ok)[1]);
+                    Assert.Equal("change-map", name);
+                    Assert.True(ok);
+                    Assert.Equal("Refresh", Ui.Get<MenuItem>(form, "mainMenu_Refresh").Text);
+                    Assert.True(Ui.Get<MenuItem>(form, "mainMenu_MenuZoomIn").Enabled);
+                }
+
+                SecuritySettings security = new SecuritySettings();
+                security.load();
+                Assert.Equal("RIV", security.CityCode);
+                Assert.Equal("K-RIV", security.PrivateKey);
+                Assert.Equal(2, security.Market);
+                using (Program.Running again = new Program.Running(new MapForm()))
+                    Assert.Equal(2, Program.Map(again.Form).MapId);
+            }
+        }
+
+        [Fact]
+        public void ReRegisterStoresTheKeyAndRebuildsTheUserAgent()
+        {
+            using (LoopbackServer server = new LoopbackServer())
+            {
+                server.Reply(Program.Key("SPR", "NEWKEY"));
+                server.Reply();
+                using (Program.Running app = Program.Start(server, Program.City()))
+                {
+                    MapForm form = app.Form;
+                    Ui.Click(form, "mainMenu_MenuUpdateReg");
+                    Assert.True(Ui.Until(() => Ui.Get<CommsHandler>(form, "comms").UserAgent.EndsWith("/SPR/NEWKEY")));
+                    string name;
+                    bool ok;
+                    Program.Answers(server.Segments(0)[MessageResponseSegment2.nSEGMENT_IDENTITY], out name, out ok);
+                    Assert.Equal("register", name);
+
+                    Ui.Click(form, "mainMenu_Refresh");
+                    Assert.True(Ui.Until(() => server.RequestCount == 2));
+                    Assert.EndsWith("/SPR/NEWKEY", server.UserAgent);
+                }
+                SecuritySettings security = new SecuritySettings();
+                security.load();
+                Assert.Equal("NEWKEY", security.PrivateKey);
+            }
+        }
+    }
+}
