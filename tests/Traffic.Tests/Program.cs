@@ -46,9 +46,10 @@ namespace Traffic.Tests
 
             public void Dispose()
             {
-                Map(Form).Paused = true;
                 Form.Close();
                 Form.Dispose();
+                // Disposing takes the map off the form, which starts its timer again.
+                Map(Form).Paused = true;
             }
         }
 

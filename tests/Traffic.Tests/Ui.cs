@@ -89,23 +89,23 @@ namespace Traffic.Tests
         }
 
         public static List<string> MessageBoxes = new List<string>();
+        static System.Windows.Forms.Timer boxes;
 
         /// <summary>
         /// Closes every message box that opens from now on, keeping its text.
         /// </summary>
         public static void AnswerMessageBoxes()
         {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            if (boxes != null)
+                return;
+            System.Windows.Forms.Timer timer = boxes = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {
                 foreach (Form open in Application.OpenForms)
                     if (open.GetType().Name.Contains("MessageBox") && open.Visible)
                     {
-                        string text = "";
-                        foreach (Control c in open.Controls)
-                            text += c.Text;
-                        MessageBoxes.Add(text + (string)Get(open, "msgbox_text"));
+                        MessageBoxes.Add((string)Get(open, "msgbox_text"));
                         open.Close();
                         return;
                     }
@@ -142,6 +142,10 @@ namespace Traffic.Tests
         {
             foreach (string name in new[] { "Settings", "Security", "bookmarks", "map.bin" })
                 File.Delete(Path.Combine(AppFolder, name));
+            // The manager is one for the process: it forgets what earlier tests added.
+            foreach (string list in new[] { "allBookmarks", "mapBookmarks" })
+                typeof(TrafficApplication.BookmarkManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(TrafficApplication.BookmarkManager.getManager(), new System.Collections.ArrayList());
             TrafficApplication.Preferences preferences = new TrafficApplication.Preferences();
             preferences.StartupRefresh = false;
             preferences.RegularRefresh = false;

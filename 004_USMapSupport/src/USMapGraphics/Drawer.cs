@@ -165,13 +165,18 @@ namespace USMapGraphics
 				g.DrawRectangle(pen, area);
 			if (large)
 			{
-				using (Brush brush = new SolidBrush(text))
-				using (StringFormat format = new StringFormat())
-				{
-					format.Alignment = StringAlignment.Center;
-					format.LineAlignment = StringAlignment.Center;
-					g.DrawString(number, shieldFont, brush, new RectangleF(area.X, area.Y, area.Width, area.Height), format);
-				}
+				drawCentred(g, number, text, new RectangleF(area.X, area.Y, area.Width, area.Height));
+			}
+		}
+
+		void drawCentred(Graphics g, string text, Color color, RectangleF area)
+		{
+			using (Brush brush = new SolidBrush(color))
+			using (StringFormat format = new StringFormat())
+			{
+				format.Alignment = StringAlignment.Center;
+				format.LineAlignment = StringAlignment.Center;
+				g.DrawString(text, shieldFont, brush, area, format);
 			}
 		}
 
@@ -224,13 +229,7 @@ namespace USMapGraphics
 				g.FillPolygon(brush, triangle);
 			using (Pen pen = new Pen(ColorIndex.Colors[0]))
 				g.DrawPolygon(pen, triangle);
-			using (Brush brush = new SolidBrush(ColorIndex.Colors[1]))
-			using (StringFormat format = new StringFormat())
-			{
-				format.Alignment = StringAlignment.Center;
-				format.LineAlignment = StringAlignment.Center;
-				g.DrawString("!", shieldFont, brush, new RectangleF(d.X - size, d.Y - size / 2, 2 * size, 1.5f * size), format);
-			}
+			drawCentred(g, "!", ColorIndex.Colors[1], new RectangleF(d.X - size, d.Y - size / 2, 2 * size, 1.5f * size));
 		}
 
 		public void drawSmallAlert(Graphics g, USMapSupport.Point p, short size, short angle, bool hasAngle, bool showDetail)
@@ -261,13 +260,7 @@ namespace USMapGraphics
 				g.FillEllipse(brush, area);
 			using (Pen pen = new Pen(ColorIndex.Colors[0]))
 				g.DrawEllipse(pen, area);
-			using (Brush brush = new SolidBrush(ColorIndex.Colors[1]))
-			using (StringFormat format = new StringFormat())
-			{
-				format.Alignment = StringAlignment.Center;
-				format.LineAlignment = StringAlignment.Center;
-				g.DrawString(speed.ToString(), shieldFont, brush, new RectangleF(area.X - 4, area.Y, area.Width + 8, area.Height), format);
-			}
+			drawCentred(g, speed.ToString(), ColorIndex.Colors[1], new RectangleF(area.X - 4, area.Y, area.Width + 8, area.Height));
 		}
 
 		public void drawSmallDelay(Graphics g, USMapSupport.Point p, short size, short speed, short angle, bool showDetail, bool showAngle)
