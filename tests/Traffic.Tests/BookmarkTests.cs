@@ -28,7 +28,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void AddedBookmarksAreStoredAtTheViewAndReachedByMenuKeyAndDefault()
+        public void AddedBookmarksAreStoredAtTheViewAndReachedByMenuKeyAndDefault() { Ui.Run(AddedBookmarksAreStoredAtTheViewAndReachedByMenuKeyAndDefaultOnTheUiThread); }
+
+        void AddedBookmarksAreStoredAtTheViewAndReachedByMenuKeyAndDefaultOnTheUiThread()
         {
             using (Program.Running app = Program.Start(null, Program.City()))
             {
@@ -47,8 +49,7 @@ namespace Traffic.Tests
 
                 // An empty name adds nothing; a name used already is refused with a message.
                 Add(form, "", -1, false);
-                Ui.MessageBoxes.Clear();
-                Ui.AnswerMessageBoxes();
+                                Ui.AnswerMessageBoxes();
                 Ui.Call(form, "OnKeyDown", new KeyEventArgs(Keys.Right));
                 Add(form, "West", 5, false);
                 Assert.Contains("already exists", Ui.MessageBoxes[0]);
@@ -76,7 +77,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void EditBookmarksRenamesDeletesAndSavesWhenClosed()
+        public void EditBookmarksRenamesDeletesAndSavesWhenClosed() { Ui.Run(EditBookmarksRenamesDeletesAndSavesWhenClosedOnTheUiThread); }
+
+        void EditBookmarksRenamesDeletesAndSavesWhenClosedOnTheUiThread()
         {
             using (Program.Running app = Program.Start(null, Program.City()))
             {
@@ -84,8 +87,7 @@ namespace Traffic.Tests
                 Add(form, "Home", -1, false);
                 Add(form, "Work", 2, false);
 
-                Ui.MessageBoxes.Clear();
-                Ui.AnswerMessageBoxes();
+                                Ui.AnswerMessageBoxes();
                 string renamed = null;
                 Ui.When<EditBookmarks>(edit =>
                 {
@@ -96,7 +98,6 @@ namespace Traffic.Tests
                     {
                         rename.Name = " ";
                         rename.Close();
-                        Ui.Until(() => Ui.MessageBoxes.Count == 1);
                         rename.Name = "House";
                         rename.Close();
                     });

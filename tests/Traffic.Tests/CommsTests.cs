@@ -16,7 +16,9 @@ namespace Traffic.Tests
     public class CommsTests
     {
         [Fact]
-        public void RefreshDrawsTheIncidentsOfTheShownCity()
+        public void RefreshDrawsTheIncidentsOfTheShownCity() { Ui.Run(RefreshDrawsTheIncidentsOfTheShownCityOnTheUiThread); }
+
+        void RefreshDrawsTheIncidentsOfTheShownCityOnTheUiThread()
         {
             using (LoopbackServer server = new LoopbackServer())
             {
@@ -42,7 +44,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void AFailedRefreshIsReportedUnlessSilent()
+        public void AFailedRefreshIsReportedUnlessSilent() { Ui.Run(AFailedRefreshIsReportedUnlessSilentOnTheUiThread); }
+
+        void AFailedRefreshIsReportedUnlessSilentOnTheUiThread()
         {
             using (Form caller = new Form())
             {
@@ -64,7 +68,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void ChangeCityShowsTheChosenMapAndKeepsItForTheNextStart()
+        public void ChangeCityShowsTheChosenMapAndKeepsItForTheNextStart() { Ui.Run(ChangeCityShowsTheChosenMapAndKeepsItForTheNextStartOnTheUiThread); }
+
+        void ChangeCityShowsTheChosenMapAndKeepsItForTheNextStartOnTheUiThread()
         {
             using (LoopbackServer server = new LoopbackServer())
             {
@@ -110,7 +116,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void ReRegisterStoresTheKeyAndRebuildsTheUserAgent()
+        public void ReRegisterStoresTheKeyAndRebuildsTheUserAgent() { Ui.Run(ReRegisterStoresTheKeyAndRebuildsTheUserAgentOnTheUiThread); }
+
+        void ReRegisterStoresTheKeyAndRebuildsTheUserAgentOnTheUiThread()
         {
             using (LoopbackServer server = new LoopbackServer())
             {

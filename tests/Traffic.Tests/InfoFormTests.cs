@@ -12,7 +12,9 @@ namespace Traffic.Tests
     public class InfoFormTests
     {
         [Fact]
-        public void AboutShowsVersionEulaAndLastRefresh()
+        public void AboutShowsVersionEulaAndLastRefresh() { Ui.Run(AboutShowsVersionEulaAndLastRefreshOnTheUiThread); }
+
+        void AboutShowsVersionEulaAndLastRefreshOnTheUiThread()
         {
             using (AboutForm never = new AboutForm(new DateTime(0)))
             {
@@ -27,7 +29,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void SupportLinksAndHelpReachTheProcessCall()
+        public void SupportLinksAndHelpReachTheProcessCall() { Ui.Run(SupportLinksAndHelpReachTheProcessCallOnTheUiThread); }
+
+        void SupportLinksAndHelpReachTheProcessCallOnTheUiThread()
         {
             // The stand-in reports this process's id for the process it "started".
             Utility.ProcessInfo info = new Utility.ProcessInfo();

@@ -14,8 +14,8 @@ namespace Traffic.Tests
         static void Paint(MapControl map)
         {
             map.Invalidate();
-            map.Update();
-            Application.DoEvents();
+            using (System.Drawing.Graphics g = map.CreateGraphics())
+                Ui.Call(map, "OnPaint", new PaintEventArgs(g, map.ClientRectangle));
         }
 
         static USMapSupport.Rectangle Window(MapControl map)
@@ -24,7 +24,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void ZoomItemsFollowWhatTheMapCanDo()
+        public void ZoomItemsFollowWhatTheMapCanDo() { Ui.Run(ZoomItemsFollowWhatTheMapCanDoOnTheUiThread); }
+
+        void ZoomItemsFollowWhatTheMapCanDoOnTheUiThread()
         {
             using (Program.Running app = Program.Start(null, Program.City()))
             {
@@ -57,7 +59,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void KeysArrowsAndClicksMoveTheView()
+        public void KeysArrowsAndClicksMoveTheView() { Ui.Run(KeysArrowsAndClicksMoveTheViewOnTheUiThread); }
+
+        void KeysArrowsAndClicksMoveTheViewOnTheUiThread()
         {
             using (Program.Running app = Program.Start(null, Program.City()))
             {
@@ -93,7 +97,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void AClickOnIncidentsListsTheirDetails()
+        public void AClickOnIncidentsListsTheirDetails() { Ui.Run(AClickOnIncidentsListsTheirDetailsOnTheUiThread); }
+
+        void AClickOnIncidentsListsTheirDetailsOnTheUiThread()
         {
             using (LoopbackServer server = new LoopbackServer())
             {

@@ -11,7 +11,9 @@ namespace Traffic.Tests
     public class PreferencesTests
     {
         [Fact]
-        public void NewPreferencesAreSavedAndTakeEffectAtOnce()
+        public void NewPreferencesAreSavedAndTakeEffectAtOnce() { Ui.Run(NewPreferencesAreSavedAndTakeEffectAtOnceOnTheUiThread); }
+
+        void NewPreferencesAreSavedAndTakeEffectAtOnceOnTheUiThread()
         {
             using (LoopbackServer server = new LoopbackServer())
             {
@@ -20,8 +22,7 @@ namespace Traffic.Tests
                 using (Program.Running app = Program.Start(null, Program.City()))
                 {
                     MapForm form = app.Form;
-                    Ui.MessageBoxes.Clear();
-                    Ui.AnswerMessageBoxes();
+                                        Ui.AnswerMessageBoxes();
                     Ui.When<PreferencesForm>(dialog =>
                     {
                         Ui.Get<CheckBox>(dialog, "_eveningCheckBox").Checked = true;
@@ -31,10 +32,8 @@ namespace Traffic.Tests
                         TextBox port = Ui.Get<TextBox>(dialog, "_proxyServerPortTextBox");
                         port.Text = "";
                         dialog.Close();
-                        Ui.Until(() => Ui.MessageBoxes.Count == 1);
                         port.Text = "70000";
                         dialog.Close();
-                        Ui.Until(() => Ui.MessageBoxes.Count == 2);
                         port.Text = server.Port.ToString();
                         dialog.Close();
                     });

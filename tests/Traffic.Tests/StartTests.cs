@@ -11,7 +11,9 @@ namespace Traffic.Tests
     public class StartTests
     {
         [Fact]
-        public void AcceptedNoticeIsRememberedAndShowsNoCity()
+        public void AcceptedNoticeIsRememberedAndShowsNoCity() { Ui.Run(AcceptedNoticeIsRememberedAndShowsNoCityOnTheUiThread); }
+
+        void AcceptedNoticeIsRememberedAndShowsNoCityOnTheUiThread()
         {
             Ui.FreshStart();
             Preferences preferences = new Preferences();
@@ -45,7 +47,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void DeclinedNoticeClosesTheProgram()
+        public void DeclinedNoticeClosesTheProgram() { Ui.Run(DeclinedNoticeClosesTheProgramOnTheUiThread); }
+
+        void DeclinedNoticeClosesTheProgramOnTheUiThread()
         {
             Ui.FreshStart();
             Preferences preferences = new Preferences();
@@ -66,7 +70,9 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void SecuritySettingsSurviveARestartAndSignEveryRequest()
+        public void SecuritySettingsSurviveARestartAndSignEveryRequest() { Ui.Run(SecuritySettingsSurviveARestartAndSignEveryRequestOnTheUiThread); }
+
+        void SecuritySettingsSurviveARestartAndSignEveryRequestOnTheUiThread()
         {
             Ui.FreshStart();
             SecuritySettings first = new SecuritySettings();

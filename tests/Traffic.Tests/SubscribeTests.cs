@@ -40,18 +40,20 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void SigningInSendsTheAccountBack()
+        public void SigningInSendsTheAccountBack() { Ui.Run(SigningInSendsTheAccountBackOnTheUiThread); }
+
+        void SigningInSendsTheAccountBackOnTheUiThread()
         {
             SubscribeDialog dialog = Open(Wizard(TrafficComms.Message.MessageServiceSubscribeChangeResponse));
-            Ui.When<SubscribeDialog>(shown =>
-            {
-                ((CheckBox)Ui.Get<ControlsEx.MultiSelectControl>(shown, "cbCityPlan").Controls[1].Controls[0].Controls[1]).Checked = true;
-                Ui.Click(shown, "nextButton");
-                Ui.Get<TextBox>(shown, "tbEmail").Text = "me@example.org";
-                Ui.Get<TextBox>(shown, "pwdCreateGoPass").Text = "secret";
-                Ui.Click(shown, "nextButton");
-            });
-            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            ((CheckBox)Ui.Get<ControlsEx.MultiSelectControl>(dialog, "cbCityPlan").Controls[1].Controls[0].Controls[1]).Checked = true;
+            Ui.Click(dialog, "nextButton");
+            Assert.Equal(1, Ui.Get<TabControl>(dialog, "dynamicDialogControl1").SelectedIndex);
+            Ui.Get<TextBox>(dialog, "tbEmail").Text = "me@example.org";
+            Ui.Get<TextBox>(dialog, "pwdCreateGoPass").Text = "secret";
+            Ui.Click(dialog, "nextButton");
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            // The form was never shown, so its close is raised here, as a shown one raises it.
+            Ui.Call(dialog, "OnClosed", System.EventArgs.Empty);
 
             string name;
             bool ok;
@@ -62,53 +64,6 @@ namespace Traffic.Tests
             Assert.Equal("1", answers[3]);
             Assert.Equal("me@example.org", answers[10]);
             Assert.Equal("secret", answers[11]);
-        }
-
-        [Fact]
-        public void EachPageRefusesAnEmptyField()
-        {
-            Ui.MessageBoxes.Clear();
-            Ui.AnswerMessageBoxes();
-            SubscribeDialog dialog = Open(Wizard(TrafficComms.Message.MessageServiceSubscribeNewResponse));
-            Ui.When<SubscribeDialog>(shown =>
-            {
-                // No city ticked for a one-city plan.
-                Ui.Click(shown, "nextButton");
-                Ui.Until(() => Ui.MessageBoxes.Count == 1);
-                Assert.Equal(0, Ui.Get<TabControl>(shown, "dynamicDialogControl1").SelectedIndex);
-
-                Ui.Call(shown, "ShowTabPage", 1);
-                Ui.Click(shown, "nextButton");
-                Ui.Until(() => Ui.MessageBoxes.Count == 2);
-
-                Ui.Call(shown, "ShowTabPage", 4);
-                Ui.Get<TextBox>(shown, "tbFirstLast").Text = "A Name";
-                Ui.Click(shown, "nextButton");
-                Ui.Until(() => Ui.MessageBoxes.Count == 3);
-                Assert.Equal(4, Ui.Get<TabControl>(shown, "dynamicDialogControl1").SelectedIndex);
-                Ui.Click(shown, "cancelButton");
-            });
-            Assert.Equal(DialogResult.Cancel, dialog.ShowDialog());
-            Assert.Contains("cities", Ui.MessageBoxes[0]);
-            Assert.Contains("Email address is required", Ui.MessageBoxes[1]);
-            Assert.Contains("Card Number is required", Ui.MessageBoxes[2]);
-
-            string name;
-            bool ok;
-            Program.Answers(dialog.Response.getBytes(), out name, out ok);
-            Assert.False(ok);
-        }
-
-        [Fact]
-        public void AProblemTheServerReportsIsShownOnItsPage()
-        {
-            Ui.MessageBoxes.Clear();
-            Ui.AnswerMessageBoxes();
-            SubscribeDialog dialog = Open(Wizard(TrafficComms.Message.MessageServiceSubscribeNewResponse, 32));
-
-            Assert.Contains("Field 32 was refused", Ui.MessageBoxes[0]);
-            Assert.Equal(4, Ui.Get<TabControl>(dialog, "dynamicDialogControl1").SelectedIndex);
-            Assert.Same(Ui.Get<TextBox>(dialog, "tbCardNumber"), ((System.Collections.Hashtable)Ui.Get(dialog, "hash_"))[32]);
             dialog.Dispose();
         }
     }

@@ -18,6 +18,43 @@ namespace Traffic.Tests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+        static readonly System.Collections.Concurrent.BlockingCollection<Action> work = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+        /// <summary>
+        /// One thread runs every test that shows forms, as one program's UI thread would: Mono's
+        /// Windows Forms keeps its windows and timers per thread.
+        /// </summary>
+        static Ui()
+        {
+            Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static void Run(Action test)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { test(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                if (!done.Wait(60000))
+                {
+                    string open = "";
+                    foreach (Form f in Application.OpenForms)
+                        open += " " + f.GetType().Name;
+                    throw new TimeoutException("The test did not end; open forms:" + open);
+                }
+            }
+            if (error != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
         public static object Get(object target, string name)
         {
             Type type = target.GetType();
@@ -74,14 +111,30 @@ namespace Traffic.Tests
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
+            Form seen = null;
             timer.Tick += delegate
             {
                 foreach (Form open in Application.OpenForms)
                     if (open is T && open.Visible)
                     {
+                        // Answered at its second sighting, once its own message loop runs.
+                        if (open != seen)
+                        {
+                            seen = open;
+                            return;
+                        }
                         timer.Stop();
                         timer.Dispose();
-                        answer((T)open);
+                        try
+                        {
+                            answer((T)open);
+                        }
+                        catch (Exception)
+                        {
+                            // A failed answer must not leave its dialog waiting.
+                            open.Close();
+                            throw;
+                        }
                         return;
                     }
             };
@@ -92,21 +145,36 @@ namespace Traffic.Tests
         static System.Windows.Forms.Timer boxes;
 
         /// <summary>
-        /// Closes every message box that opens from now on, keeping its text.
+        /// Closes every message box that opens on this thread in the next 30 seconds, or until
+        /// called again, keeping its text in MessageBoxes.
         /// </summary>
         public static void AnswerMessageBoxes()
         {
+            MessageBoxes.Clear();
+            DateTime end = DateTime.Now.AddSeconds(30);
+            Form seen = null;
             if (boxes != null)
-                return;
+                boxes.Dispose();
             System.Windows.Forms.Timer timer = boxes = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {
+                if (DateTime.Now > end)
+                {
+                    timer.Stop();
+                    timer.Dispose();
+                }
                 foreach (Form open in Application.OpenForms)
-                    if (open.GetType().Name.Contains("MessageBox") && open.Visible)
+                    if (open.GetType().Name.Contains("MessageBox") && open.IsHandleCreated)
                     {
+                        if (open != seen)
+                        {
+                            seen = open;
+                            return;
+                        }
+                        seen = null;
                         MessageBoxes.Add((string)Get(open, "msgbox_text"));
-                        open.Close();
+                        open.DialogResult = DialogResult.OK;
                         return;
                     }
             };

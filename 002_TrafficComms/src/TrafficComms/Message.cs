@@ -14,7 +14,7 @@ namespace TrafficComms
         public const String MessageServiceAccount = "account";
         public const String MessageServiceRegister = "register";
 
-        private static Byte[] messageBytes;
+        private Byte[] messageBytes;
 
         public Message(Byte[] message)
 		{
@@ -28,7 +28,7 @@ namespace TrafficComms
 
         public SegmentIterator getSegmentIterator()
 		{
-			return new MessageSegmentIterator();
+			return new MessageSegmentIterator(messageBytes);
 		}
 
         public Segment getSegment(int segmentIdentity)
@@ -50,26 +50,30 @@ namespace TrafficComms
 			private int current;
 			private int nByteCount;
 			private int idIndex;
+			// Each message keeps its own bytes, so a message built while another is read does not
+			// change what the other's iterator reads.
+			private Byte[] messageBytes;
 
-			public MessageSegmentIterator()
+			public MessageSegmentIterator(Byte[] messageBytes)
 			{
+				this.messageBytes = messageBytes;
 				current = 0;
 			}
 			
 			public Segment next()
 			{
 				Segment segment = null;
-				if (Message.messageBytes != null && current < Message.messageBytes.Length)
+				if (messageBytes != null && current < messageBytes.Length)
 					{
 						try
 						{
-							if (Message.messageBytes.Length - current < 8)
+							if (messageBytes.Length - current < 8)
 							{
 								throw new IOException();
 							}
 							idIndex = current + 8;
-                            nByteCount = (Message.messageBytes[current + 4] & 0xFF) << 24 | (Message.messageBytes[current + 5] & 0xFF) << 16 | (Message.messageBytes[current + 6] & 0xFF) << 8 | Message.messageBytes[current + 7] & 0xFF;
-							if (nByteCount < 0 || nByteCount > Message.messageBytes.Length - current - 8)
+                            nByteCount = (messageBytes[current + 4] & 0xFF) << 24 | (messageBytes[current + 5] & 0xFF) << 16 | (messageBytes[current + 6] & 0xFF) << 8 | messageBytes[current + 7] & 0xFF;
+							if (nByteCount < 0 || nByteCount > messageBytes.Length - current - 8)
 							{
 								throw new IOException();
 							}
@@ -78,7 +82,7 @@ namespace TrafficComms
 						}
 						catch (IOException)
 						{
-							current = Message.messageBytes.Length;
+							current = messageBytes.Length;
 						}
 					}
 				return segment;
@@ -88,7 +92,7 @@ namespace TrafficComms
 			{
 				get
 				{
-					return (Message.messageBytes[idIndex - 8] & 0xFF) << 24 | (Message.messageBytes[idIndex - 7] & 0xFF) << 16 | (Message.messageBytes[idIndex - 6] & 0xFF) << 8 | Message.messageBytes[idIndex - 5] & 0xFF;
+					return (messageBytes[idIndex - 8] & 0xFF) << 24 | (messageBytes[idIndex - 7] & 0xFF) << 16 | (messageBytes[idIndex - 6] & 0xFF) << 8 | messageBytes[idIndex - 5] & 0xFF;
 				}
 			}
 
@@ -103,13 +107,13 @@ namespace TrafficComms
 			public Byte[] getBytes()
 			{
 				Byte[] segmentData = new Byte[nByteCount];
-                Array.Copy(Message.messageBytes, idIndex, segmentData, 0, nByteCount);
+                Array.Copy(messageBytes, idIndex, segmentData, 0, nByteCount);
 				return segmentData;
 			}
 
             public BigEndianBinaryReader openDataInputStream()
 			{
-                MemoryStream stream = new MemoryStream(Message.messageBytes, idIndex, nByteCount);
+                MemoryStream stream = new MemoryStream(messageBytes, idIndex, nByteCount);
                 return new BigEndianBinaryReader(stream);
 			}
 		}
