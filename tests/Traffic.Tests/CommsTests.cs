@@ -44,26 +44,31 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void AFailedRefreshIsReportedUnlessSilent() { Ui.Run(AFailedRefreshIsReportedUnlessSilentOnTheUiThread); }
+        public void OnlyARefreshAskedForReportsACommunicationFailure() { Ui.Run(OnlyARefreshAskedForReportsACommunicationFailureOnTheUiThread); }
 
-        void AFailedRefreshIsReportedUnlessSilentOnTheUiThread()
+        void OnlyARefreshAskedForReportsACommunicationFailureOnTheUiThread()
         {
-            using (Form caller = new Form())
+            // Nothing listens on port 9 here.
+            Ui.FreshStart();
+            Preferences preferences = new Preferences();
+            preferences.Load();
+            preferences.StartupRefresh = true;
+            preferences.Save();
+            File.WriteAllBytes(Path.Combine(Ui.AppFolder, "map.bin"), Program.City().Build());
+            Ui.AnswerMessageBoxes();
+            using (Program.Running app = new Program.Running(new MapForm()))
             {
-                IntPtr handle = caller.Handle;
-                CommsHandler comms = new CommsHandler(caller);
-                ArrayList errors = new ArrayList();
-                comms.RequestError += delegate { errors.Add(comms.CommsError); };
-                // Nothing listens on port 9 here.
-                comms.ConfigureProxy(true, "127.0.0.1", "9");
-                comms.QueueRequest(new MessageBuilder().getMessage(), CommsHandler.RequestType.Refresh, false);
-                comms.QueueRequest(new MessageBuilder().getMessage(), CommsHandler.RequestType.Refresh, true);
+                app.Form.Show();
+                int errors = 0;
+                Ui.Get<CommsHandler>(app.Form, "comms").RequestError += delegate { errors++; };
+                Assert.True(Ui.Until(() => errors == 1));
+                Ui.Until(() => Ui.MessageBoxes.Count > 0, 500);
+                Assert.Empty(Ui.MessageBoxes);
 
-                Assert.True(Ui.Until(() => errors.Count == 2));
-                comms.Exit();
-                Assert.False(((CommsErrorEventArgs)errors[0]).SilentFail);
-                Assert.True(((CommsErrorEventArgs)errors[1]).SilentFail);
-                Assert.False(comms.RequestInProgress);
+                Ui.Click(app.Form, "mainMenu_Refresh");
+                Assert.True(Ui.Until(() => Ui.MessageBoxes.Count > 0));
+                Assert.Equal("Communication Failure", Ui.MessageBoxes[0]);
+                Assert.Equal(2, errors);
             }
         }
 

@@ -8,7 +8,8 @@ using Xunit;
 namespace Traffic.Tests
 {
     /// <summary>
-    /// J5: the subscription wizard as DialogChooser makes it from the server's dialog.
+    /// J5: the subscription wizard as DialogChooser makes it from the server's dialog, and as My
+    /// Account opens it through the main form.
     /// </summary>
     public class SubscribeTests
     {
@@ -32,6 +33,11 @@ namespace Traffic.Tests
             return d.Segment("Subscription", name);
         }
 
+        static void TickCity(SubscribeDialog dialog, int city)
+        {
+            ((CheckBox)Ui.Get<ControlsEx.MultiSelectControl>(dialog, "cbCityPlan").Controls[1].Controls[0].Controls[city]).Checked = true;
+        }
+
         static SubscribeDialog Open(Segment wizard)
         {
             Form form = DialogChooser.Create(new MessageSegment2(wizard));
@@ -40,31 +46,84 @@ namespace Traffic.Tests
         }
 
         [Fact]
-        public void SigningInSendsTheAccountBack() { Ui.Run(SigningInSendsTheAccountBackOnTheUiThread); }
+        public void EachPageRefusesAnEmptyField() { Ui.Run(EachPageRefusesAnEmptyFieldOnTheUiThread); }
 
-        void SigningInSendsTheAccountBackOnTheUiThread()
+        void EachPageRefusesAnEmptyFieldOnTheUiThread()
         {
-            SubscribeDialog dialog = Open(Wizard(TrafficComms.Message.MessageServiceSubscribeChangeResponse));
-            ((CheckBox)Ui.Get<ControlsEx.MultiSelectControl>(dialog, "cbCityPlan").Controls[1].Controls[0].Controls[1]).Checked = true;
-            Ui.Click(dialog, "nextButton");
-            Assert.Equal(1, Ui.Get<TabControl>(dialog, "dynamicDialogControl1").SelectedIndex);
-            Ui.Get<TextBox>(dialog, "tbEmail").Text = "me@example.org";
-            Ui.Get<TextBox>(dialog, "pwdCreateGoPass").Text = "secret";
-            Ui.Click(dialog, "nextButton");
-            Assert.Equal(DialogResult.OK, dialog.DialogResult);
-            // The form was never shown, so its close is raised here, as a shown one raises it.
-            Ui.Call(dialog, "OnClosed", System.EventArgs.Empty);
+            using (SubscribeDialog dialog = Open(Wizard(TrafficComms.Message.MessageServiceSubscribeNewResponse)))
+            {
+                TabControl pages = Ui.Get<TabControl>(dialog, "dynamicDialogControl1");
+                Ui.When<SubscribeDialog>(shown =>
+                {
+                    Ui.AnswerMessageBoxes();
+                    // Plan "One" wants one city.
+                    Ui.Click(dialog, "nextButton");
+                    Assert.Equal(0, pages.SelectedIndex);
+                    TickCity(dialog, 0);
+                    Ui.Click(dialog, "nextButton");
+                    Assert.Equal(1, pages.SelectedIndex);
+                    Ui.Click(dialog, "nextButton");
+                    Assert.Equal(1, pages.SelectedIndex);
+                    // The card page, its number left empty.
+                    pages.SelectedIndex = 4;
+                    Ui.Get<TextBox>(dialog, "tbFirstLast").Text = "Me";
+                    Ui.Click(dialog, "nextButton");
+                    Assert.Equal(4, pages.SelectedIndex);
+                    Assert.True(Ui.Get<TextBox>(dialog, "tbCardNumber").Focused);
+                    dialog.Close();
+                });
+                dialog.ShowDialog();
+                Assert.Equal(new[] { "You need to select the number of cities that match the account type you've chosen.",
+                    "Email address is required", "Card Number is required" }, Ui.MessageBoxes.ToArray());
+                Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+            }
+        }
 
-            string name;
-            bool ok;
-            Dictionary<int, string> answers = Program.Answers(dialog.Response.getBytes(), out name, out ok);
-            Assert.Equal("subscribe-change", name);
-            Assert.True(ok);
-            Assert.Equal("n", answers[1]);
-            Assert.Equal("1", answers[3]);
-            Assert.Equal("me@example.org", answers[10]);
-            Assert.Equal("secret", answers[11]);
-            dialog.Dispose();
+        [Fact]
+        public void MyAccountSendsTheAnswerAndShowsTheProblemTheServerReports() { Ui.Run(MyAccountSendsTheAnswerAndShowsTheProblemTheServerReportsOnTheUiThread); }
+
+        void MyAccountSendsTheAnswerAndShowsTheProblemTheServerReportsOnTheUiThread()
+        {
+            using (LoopbackServer server = new LoopbackServer())
+            {
+                server.Reply(Wizard(TrafficComms.Message.MessageServiceSubscribeChangeResponse));
+                server.Reply(Wizard(TrafficComms.Message.MessageServiceSubscribeChangeResponse, 32));
+                using (Program.Running app = Program.Start(server, Program.City()))
+                {
+                    bool problemShown = false;
+                    Ui.When<SubscribeDialog>(dialog =>
+                    {
+                        TickCity(dialog, 0);
+                        Ui.Click(dialog, "nextButton");
+                        Ui.Get<TextBox>(dialog, "tbEmail").Text = "me@example.org";
+                        Ui.Get<TextBox>(dialog, "pwdCreateGoPass").Text = "secret";
+                        Ui.AnswerMessageBoxes();
+                        Ui.When<SubscribeDialog>(again =>
+                        {
+                            Assert.Equal(4, Ui.Get<TabControl>(again, "dynamicDialogControl1").SelectedIndex);
+                            problemShown = Ui.Get<TextBox>(again, "tbCardNumber").Focused;
+                            again.Close();
+                        });
+                        Ui.Click(dialog, "nextButton");
+                    });
+                    Ui.Click(app.Form, "mainMenu_MenuMyAccount");
+                    Assert.True(Ui.Until(() => problemShown));
+                    Assert.Equal(new[] { "Field 32 was refused" }, Ui.MessageBoxes.ToArray());
+
+                    string name;
+                    bool ok;
+                    Program.Answers(server.Segments(0)[MessageResponseSegment2.nSEGMENT_IDENTITY], out name, out ok);
+                    Assert.Equal("account", name);
+                    Dictionary<int, string> answers = Program.Answers(server.Segments(1)[MessageResponseSegment2.nSEGMENT_IDENTITY], out name, out ok);
+                    Assert.Equal("subscribe-change", name);
+                    Assert.True(ok);
+                    Assert.Equal("n", answers[1]);
+                    Assert.Equal("0", answers[3]);
+                    Assert.Equal("me@example.org", answers[10]);
+                    Assert.Equal("secret", answers[11]);
+                    Assert.True(server.Wrapped[1]);
+                }
+            }
         }
     }
 }

@@ -92,8 +92,9 @@ namespace TrafficApplication.DynamicDialog
 
         /// <summary>
         /// Shows the server's first error option and moves to the page holding the field at fault.
-        /// The option Id must be one of the ids registered in AnyRefreshUI. If it is not, the
-        /// lookup finds no control and the focus call fails.
+        /// The option Id should be one of the ids registered in AnyRefreshUI. If it is not, the
+        /// lookup finds no control and nothing is focused. The dialog is not shown yet, so the
+        /// field is made its active control, which takes the focus when it is shown.
         /// </summary>
         private void OnFinished()
         {
@@ -108,7 +109,7 @@ namespace TrafficApplication.DynamicDialog
                 // first page is shown instead.
                 int tab = GetTabIndex(c);
                 dynamicDialogControl1.SelectedIndex = tab >= 0 ? tab : 0;
-                c.Focus();
+                ActiveControl = c;
             }
         }
 
