@@ -123,9 +123,7 @@ namespace TrafficApplication
         /// </summary>
         private Map readMapFile() 
         {
-            Assembly assembly = Assembly.GetExecutingAssembly();
-            string appData = Path.GetDirectoryName(new Uri(assembly.GetName().CodeBase).LocalPath);
-            string name = Path.Combine( appData, "map.bin" );
+            string name = Utility.GetFullPath( "map.bin" );
                 
             Map map = null;
 
@@ -148,9 +146,7 @@ namespace TrafficApplication
 
         private void writeMapFile( byte[] mapData )
         {
-            Assembly assembly = Assembly.GetExecutingAssembly();
-            string appData = Path.GetDirectoryName(new Uri(assembly.GetName().CodeBase).LocalPath);
-            string name = Path.Combine( appData, "map.bin" );
+            string name = Utility.GetFullPath( "map.bin" );
 
             // OpenOrCreate does not truncate, so a shorter new map leaves trailing bytes from the
             // previous file after the written data.

@@ -54,7 +54,7 @@ namespace Traffic.Tests
             preferences.Load();
             preferences.StartupRefresh = true;
             preferences.Save();
-            File.WriteAllBytes(Path.Combine(Ui.AppFolder, "map.bin"), Program.City().Build());
+            File.WriteAllBytes(Utility.GetFullPath("map.bin"), Program.City().Build());
             Ui.AnswerMessageBoxes();
             using (Program.Running app = new Program.Running(new MapForm()))
             {

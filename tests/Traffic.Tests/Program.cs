@@ -27,7 +27,7 @@ namespace Traffic.Tests
         {
             Ui.FreshStart(server != null ? server.Port : 9);
             if (map != null)
-                File.WriteAllBytes(Path.Combine(Ui.AppFolder, "map.bin"), map.Build());
+                File.WriteAllBytes(Utility.GetFullPath("map.bin"), map.Build());
             Running running = new Running(new MapForm());
             running.Form.Show();
             Ui.Until(() => running.Form.Visible);

@@ -197,11 +197,6 @@ namespace Traffic.Tests
             return true;
         }
 
-        public static string AppFolder
-        {
-            get { return Path.GetDirectoryName(new Uri(typeof(TrafficApplication.MapForm).Assembly.CodeBase).LocalPath); }
-        }
-
         /// <summary>
         /// Removes the stored settings, key, bookmarks and map, and stores preferences that send
         /// every request to the given loopback port, with no refresh of their own.
@@ -209,7 +204,7 @@ namespace Traffic.Tests
         public static void FreshStart(int port = 9)
         {
             foreach (string name in new[] { "Settings", "Security", "bookmarks", "map.bin" })
-                File.Delete(Path.Combine(AppFolder, name));
+                File.Delete(TrafficApplication.Utility.GetFullPath(name));
             // The manager is one for the process: it forgets what earlier tests added.
             foreach (string list in new[] { "allBookmarks", "mapBookmarks" })
                 typeof(TrafficApplication.BookmarkManager).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance)
