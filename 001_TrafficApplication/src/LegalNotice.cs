@@ -84,11 +84,11 @@ namespace TrafficApplication
 			// 
 			// LegalNotice
 			// 
+			this.Menu = this.mmMenu;
 			this.ClientSize = new System.Drawing.Size(240, 188);
 			this.ControlBox = false;
 			this.Controls.Add(this.titleEx);
 			this.Controls.Add(this.tbText);
-			this.Menu = this.mmMenu;
 			this.MinimizeBox = false;
 			this.Text = "Traffic";
 

@@ -12,7 +12,8 @@ namespace ControlsEx
 
 		public ComboBoxEx()
 		{
-
+			// A list only, as on the handheld: typing selects an item, it never edits the text.
+			this.DropDownStyle = ComboBoxStyle.DropDownList;
 		}
 
 		public FocusProvider FocusProvider

@@ -90,11 +90,13 @@ namespace Traffic.Tests
                     Assert.Equal("Change City", Ui.Get<MenuItem>(form, "mainMenu_Refresh").Text);
                     Ui.When<TrafficApplication.DynamicDialog.DynamicDialog>(dialog =>
                     {
+                        // A combo is a list only: typed text chooses a city by its initial.
                         foreach (Control c in dialog.Controls)
                             if (c is ComboBox)
-                                ((ComboBox)c).SelectedIndex = 1;
+                                Ui.Type(c, "xR");
                         Ui.Click(dialog, "miOK");
                     });
+                    Ui.AnswerMessageBoxes();
                     Ui.Click(form, "mainMenu_Refresh");
                     Assert.True(Ui.Until(() => Program.Map(form).MapId == 2));
 

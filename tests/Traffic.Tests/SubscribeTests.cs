@@ -62,6 +62,9 @@ namespace Traffic.Tests
                     TickCity(dialog, 0);
                     Ui.Click(dialog, "nextButton");
                     Assert.Equal(1, pages.SelectedIndex);
+                    // The sign-in page's last field, the password, lies whole inside the dialog.
+                    TextBox password = Ui.Get<TextBox>(dialog, "pwdCreateGoPass");
+                    Assert.True(dialog.ClientRectangle.Contains(dialog.RectangleToClient(password.Parent.RectangleToScreen(password.Bounds))));
                     Ui.Click(dialog, "nextButton");
                     Assert.Equal(1, pages.SelectedIndex);
                     // The card page, its number left empty.

@@ -104,6 +104,22 @@ namespace Traffic.Tests
         }
 
         /// <summary>
+        /// Focuses the control and types the text into it as the keyboard would: per character a
+        /// key down, the character and a key up.
+        /// </summary>
+        public static void Type(Control control, string text)
+        {
+            control.Focus();
+            foreach (char c in text)
+            {
+                IntPtr key = (IntPtr)char.ToUpperInvariant(c);
+                Call(control, "WndProc", Message.Create(control.Handle, 0x100, key, IntPtr.Zero));
+                Call(control, "WndProc", Message.Create(control.Handle, 0x102, (IntPtr)c, IntPtr.Zero));
+                Call(control, "WndProc", Message.Create(control.Handle, 0x101, key, IntPtr.Zero));
+            }
+        }
+
+        /// <summary>
         /// Runs the answer on the next form of the type that is shown, while the caller's modal
         /// loop runs; Texts collects the text of every message box closed by AnswerMessageBoxes.
         /// </summary>

@@ -135,10 +135,10 @@ namespace TrafficApplication.DynamicDialog
 			this.titleEx.Location = new System.Drawing.Point(0, 0);
 			this.titleEx.Size = new System.Drawing.Size(240, 23);
 
+			this.Menu = this.menu;
 			this.ClientSize = new System.Drawing.Size(240, 188);
 			this.ControlBox = false;
 			this.Controls.Add(this.titleEx);
-			this.Menu = this.menu;
 			this.MinimizeBox = false;
 			this.Text = "Traffic";
 		}

@@ -596,7 +596,7 @@ namespace TrafficApplication.DynamicDialog
             // button1
             // 
             this.button1.Location = new System.Drawing.Point(41, 77);
-            this.button1.Size = new System.Drawing.Size(158, 20);
+            this.button1.Size = new System.Drawing.Size(158, 23);
             this.button1.Text = "Create GoPass Account";
             this.button1.Click += new System.EventHandler(this.button1_Click);
             // 
@@ -734,10 +734,10 @@ namespace TrafficApplication.DynamicDialog
             // 
             // SubscribeDialog
             // 
+            this.Menu = this.mainMenu1;
             this.ClientSize = new System.Drawing.Size(240, 188);
             this.ControlBox = false;
             this.Controls.Add(this.panel1);
-            this.Menu = this.mainMenu1;
             this.MinimizeBox = false;
             this.Text = "Traffic";
         }
