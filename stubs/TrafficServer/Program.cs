@@ -183,6 +183,7 @@ namespace TrafficServer
                         string[] agent = userAgent.Split('/');
                         reply.WriteSegment(12, chosen.MapBytes());
                         reply.WriteSegment(9, KeySegment(chosen.Code, MakeKey((agent.Length > 4 ? agent[4] : "") + ":" + chosen.Code)));
+                        reply.WriteSegment(102, chosen.IncidentBytes());
                     }
                     break;
                 case Message.MessageServiceRegister:
