@@ -85,10 +85,10 @@ namespace USMapSupport
 
 		private void ClearArrays()
 		{
-			if (data != null)
-				Array.Clear(data, 0, numberLayers);
+			// The map bytes belong to the caller, so only the reference to them is dropped.
+			data = null;
 			if (lookupTableEntries != null)
-				Array.Clear(lookupTableEntries, 0, numberLayers);
+				Array.Clear(lookupTableEntries, 0, lookupTableEntries.Length);
 			if (layerId != null)
 				Array.Clear(layerId, 0, layerId.Length);
 			if (layerLevel != null)
@@ -275,7 +275,7 @@ namespace USMapSupport
 		{
 			Entity mapEntity = null;
 
-			if (nextOffsetsGroupMarker == -1 || nextOffsetsGroupMarker < nextEntityOffset)
+			if ((nextOffsetsGroupMarker == -1 && nextEntityOffset != -2) || nextOffsetsGroupMarker < nextEntityOffset)
 			{
 				BinaryUtil bu = new BinaryUtil(data, nextEntityOffset);
 				int nextOffset = bu.ReadBEInt32();

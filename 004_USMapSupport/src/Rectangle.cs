@@ -20,7 +20,7 @@ namespace USMapSupport
 			}
 			set
 			{
-				longitudeMax = value + longitudeMin  - 1;
+				longitudeMax = value + longitudeMin;
 			}
 		}
 
@@ -32,7 +32,7 @@ namespace USMapSupport
 			}
 			set
 			{
-				latitudeMax = value + latitudeMin - 1;
+				latitudeMax = value + latitudeMin;
 			}
 		}
 
@@ -126,8 +126,8 @@ namespace USMapSupport
 		{
 			longitudeMin +=  amount;
 			latitudeMin +=  amount;
-			longitudeMax -=  amount<<1;
-			latitudeMax -=  amount<<1;
+			longitudeMax -=  amount;
+			latitudeMax -=  amount;
 		}
 		
 		/// <summary>

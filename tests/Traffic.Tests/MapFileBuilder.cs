@@ -22,6 +22,8 @@ namespace Traffic.Tests
         public int Top = 20000, Left = 0, Bottom = 0, Right = 30000;
         public byte Zoom = 1;
         public int DefaultX = 15000, DefaultY = 10000, CentreX = 15000, CentreY = 10000;
+        /// <summary>A group marker of -1: every section entry is then the offset of a shared entity.</summary>
+        public bool Unmarked;
 
         public MapFileBuilder Layer(byte id) { layers.Add(id); sections.Add(new Section { Layer = id }); return this; }
 
@@ -76,7 +78,7 @@ namespace Traffic.Tests
 
             MemoryStream m = new MemoryStream();
             BigEndianBinaryWriter w = new BigEndianBinaryWriter(m);
-            w.Write(infoOffset); w.Write(layerOffset); w.Write(marker); w.Write(symbols); w.Write(lookupOffset);
+            w.Write(infoOffset); w.Write(layerOffset); w.Write(Unmarked ? -1 : marker); w.Write(symbols); w.Write(lookupOffset);
             w.Write(Id); w.Write(Top); w.Write(Left); w.Write(Bottom); w.Write(Right); w.Write(Zoom);
             w.Write(DefaultX); w.Write(DefaultY); w.Write(CentreX); w.Write(CentreY);
             w.Write((byte)layers.Count);

@@ -74,5 +74,45 @@ namespace Traffic.Tests
             map.SetLayerVisible(2, false);
             Assert.Equal(new byte[] { EntityType.REGION, EntityType.SYMBOL_INTERSTATE }, All(map).ConvertAll(e => e.Type).ToArray());
         }
+
+        [Fact]
+        public void LoadingAgainKeepsTheCallersBytesAndReadsTheNewMap()
+        {
+            // More layers than lookup entries.
+            byte[] first = new MapFileBuilder { Id = 1 }.Layer(1).Layer(2).Layer(3)
+                .Layer(4).Add(MapFileBuilder.Symbol(EntityType.SYMBOL_REGION_NAME, 700, 800, "Harbour")).Build();
+            byte[] kept = (byte[])first.Clone();
+            Map map = new Map();
+            map.Load(first);
+
+            map.Load(TwoLayers().Build());
+
+            Assert.Equal(kept, first);
+            Assert.Equal(4, All(map).Count);
+        }
+
+        [Fact]
+        public void AWalkWithoutAGroupMarkerEndsWithNull()
+        {
+            Map map = new Map();
+            map.Load(new MapFileBuilder { Unmarked = true }.Layer(1)
+                .Add(MapFileBuilder.Symbol(EntityType.SYMBOL_INTERSTATE, 300, 400, "I-5"), byReference: true)
+                .Add(MapFileBuilder.Symbol(EntityType.SYMBOL_REGION_NAME, 700, 800, "Harbour"), byReference: true).Build());
+
+            Assert.Equal(new[] { "I-5", "Harbour" }, All(map).ConvertAll(e => ((SymbolEntity)e).Caption).ToArray());
+        }
+
+        [Fact]
+        public void ARectangleKeepsTheSizeSetAndInsetsEvenly()
+        {
+            Rectangle r = new Rectangle(100, 0, 0, 100);
+            r.Width = 40;
+            r.Height = 30;
+            Assert.Equal(40, r.Width);
+            Assert.Equal(30, r.Height);
+
+            r.Inset(5);
+            Assert.Equal(new Rectangle(25, 5, 5, 35), r);
+        }
     }
 }
