@@ -86,7 +86,7 @@ namespace ControlsEx
 						}
 						else
 						{
-							workingString += textIn.Substring(0, start + 1);
+							workingString += textIn.Substring(0, start);
 							if (hardReturn)
 								workingString = workingString.Trim() + "\r\n";
 							textIn = textIn.Substring(start, textIn.Length - start);
@@ -114,20 +114,22 @@ namespace ControlsEx
 		}
 
 		/// <summary>
-		/// Only runs when AutoSize is on; the height is set from the wrapped text measured on a
-		/// scratch bitmap as wide as the label.
+		/// Wrapping only runs when AutoSize is on; the height is set from the wrapped text measured
+		/// on a scratch bitmap as wide as the label. Listeners hear of every change.
 		/// </summary>
 		protected override void OnTextChanged(EventArgs e)
 		{
 			if (this.autoSize && !this.internalChange)
 			{
-				Bitmap bitmapPlaceHolder = new Bitmap(this.Width, 175);
-				Graphics graphicsPlaceHolder = Graphics.FromImage(bitmapPlaceHolder);
-				System.Drawing.SizeF size = new SizeF();
-				size = this.ReformatString(graphicsPlaceHolder, this.Text, this.Font, this.Width);
-				this.Height = (int)size.Height;
-				base.OnTextChanged (e);
+				using (Bitmap bitmapPlaceHolder = new Bitmap(this.Width, 175))
+				using (Graphics graphicsPlaceHolder = Graphics.FromImage(bitmapPlaceHolder))
+				{
+					System.Drawing.SizeF size = new SizeF();
+					size = this.ReformatString(graphicsPlaceHolder, this.Text, this.Font, this.Width);
+					this.Height = (int)size.Height;
+				}
 			}
+			base.OnTextChanged (e);
 		}
 
 		public bool AutoSize

@@ -170,8 +170,8 @@ namespace ControlsEx
 
 		protected override void OnPaint(PaintEventArgs pe)
 		{
-			Pen drawPen = new Pen(this.ForeColor);
-			pe.Graphics.DrawRectangle(drawPen, 0, 0, this.Width-1, this.Height-1);
+			using (Pen drawPen = new Pen(this.ForeColor))
+				pe.Graphics.DrawRectangle(drawPen, 0, 0, this.Width-1, this.Height-1);
 			base.OnPaint (pe);
 		}
 

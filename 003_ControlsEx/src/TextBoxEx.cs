@@ -136,9 +136,10 @@ namespace ControlsEx
 			bool translated = (output != input);
 			if (translated)
 			{
-				// Inserting replaces Text, so the caret is set again just after the new character.
+				// The character replaces any selected text. Setting Text moves the caret, so it is set
+				// again just after the new character.
 				int pos = this.SelectionStart;
-				this.Text = this.Text.Insert(pos, output.ToString());
+				this.Text = this.Text.Remove(pos, this.SelectionLength).Insert(pos, output.ToString());
 				this.SelectionStart = pos + 1;
 			}
 			return translated;

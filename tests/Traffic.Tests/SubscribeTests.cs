@@ -69,6 +69,14 @@ namespace Traffic.Tests
                     Assert.Equal(1, pages.SelectedIndex);
                     // The card page, its number left empty.
                     pages.SelectedIndex = 4;
+                    // A letter on a digit key replaces the selected digits.
+                    TextBox cardNumber = Ui.Get<TextBox>(dialog, "tbCardNumber");
+                    cardNumber.Text = "4111222";
+                    cardNumber.Focus();
+                    cardNumber.Select(1, 3);
+                    Ui.Type(cardNumber, "e");
+                    Assert.Equal("41222", cardNumber.Text);
+                    cardNumber.Text = "";
                     Ui.Get<TextBox>(dialog, "tbFirstLast").Text = "Me";
                     Ui.Click(dialog, "nextButton");
                     Assert.Equal(4, pages.SelectedIndex);
