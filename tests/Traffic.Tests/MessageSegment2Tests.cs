@@ -59,5 +59,22 @@ namespace Traffic.Tests
             Assert.Equal("me@example.org", r.ReadUTF());
             Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
         }
+
+        [Fact]
+        public void TheReaderConvertsOnlyTheBytesReadWhereTheyWereRead()
+        {
+            // Four bytes asked for at offset 2; the stream holds only two.
+            ConvertingStream stream = new BigEndianBinaryReader(new MemoryStream(new byte[] { 1, 2 })).ConvertingStream;
+            stream.ConversionOn = true;
+            byte[] buffer = { 9, 9, 0, 0, 0, 0 };
+            Assert.Equal(2, stream.Read(buffer, 2, 4));
+            Assert.Equal(new byte[] { 9, 9, 2, 1, 0, 0 }, buffer);
+
+            stream = new BigEndianBinaryReader(new MemoryStream(new byte[] { 1, 2, 3, 4 })).ConvertingStream;
+            stream.ConversionOn = true;
+            buffer = new byte[4];
+            Assert.Equal(4, stream.EndRead(stream.BeginRead(buffer, 0, 4, null, null)));
+            Assert.Equal(new byte[] { 4, 3, 2, 1 }, buffer);
+        }
     }
 }

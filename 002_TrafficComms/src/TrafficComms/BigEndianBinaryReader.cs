@@ -117,7 +117,7 @@ namespace TrafficComms
             lock (this)
             {
                 this.ConvertingStream.ConversionOn = true;
-                Int16 countBytes = ReadInt16();
+                int countBytes = ReadUInt16();
                 
                 int pos = 0;
                 char[] chars = new char[countBytes];

@@ -96,6 +96,14 @@ namespace TrafficComms
             m_Stream.Close();
         }
 
+        public override int EndRead(IAsyncResult ar)
+        {
+            ConvertedAsyncResult converted = (ConvertedAsyncResult)ar;
+            int result = m_Stream.EndRead(converted.InnerResult);
+            Convert(converted.Buffer, converted.Offset, result);
+            return result;
+        }
+
         public override void EndWrite(IAsyncResult ar)
         {
             m_Stream.EndWrite(ar);
@@ -109,7 +117,7 @@ namespace TrafficComms
         public override int Read(byte[] buffer, int offset, int count)
         {
             int result = m_Stream.Read(buffer, offset, count);
-            Convert(buffer, offset, count);
+            Convert(buffer, offset, result);
             return result;
         }
 
@@ -227,7 +235,7 @@ namespace Crypto
         {
             if (count == 16 || count == 8 || count == 4 || count == 2)
             {
-                for (int i = 0, j = count - 1; i < j; i++, j--)
+                for (int i = offset, j = offset + count - 1; i < j; i++, j--)
                 {
                     byte temp = buffer[j];
                     buffer[j] = buffer[i];
