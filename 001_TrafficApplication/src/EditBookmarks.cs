@@ -240,6 +240,14 @@ namespace TrafficApplication
 			System.Windows.Forms.DialogResult dr = f.ShowDialog();
 			if (dr == DialogResult.OK)
 			{
+				// Names stay unique within the map, as add keeps them, since delete, default and
+				// shortcut find a bookmark by its name.
+				Bookmark other = m.find(f.Name);
+				if (other != null && other != bookmark)
+				{
+					MessageBox.Show("A bookmark named " + f.Name + " already exists for this map.");
+					return;
+				}
 				bookmark.setName(f.Name);
 				LoadListBox();
 			}

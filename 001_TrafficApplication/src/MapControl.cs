@@ -783,7 +783,24 @@ namespace TrafficApplication
 				components.Dispose();
 			}
 			base.Dispose( disposing );
+			// Taking the control off its parent starts the timer, so it is stopped after that.
+			if(disposing) {
+				incidentTimer.Dispose();
+				FreeBitmaps();
+			}
 		} //end Dispose
+
+		/// <summary>
+		/// Frees both bitmaps and their Graphics, before new ones are made or when the control goes.
+		/// </summary>
+		private void FreeBitmaps(){
+			if(mapBitmap == null)
+				return;
+			mapGraphics.Dispose();
+			mapBitmap.Dispose();
+			incidentGraphics.Dispose();
+			incidentBitmap.Dispose();
+		}
 
 		#region Component Designer generated code
 		/// <summary>
@@ -810,7 +827,8 @@ namespace TrafficApplication
 				pe.Graphics.DrawImage(mapBitmap, 0,0);
 				// Clears the cached map with the background colour so entities from the previous
 				// view do not remain.
-				mapGraphics.FillRectangle(new SolidBrush(ColorIndex.Colors[3]),0,0, ClientSize.Width, ClientSize.Height);
+				using(SolidBrush background = new SolidBrush(ColorIndex.Colors[3]))
+					mapGraphics.FillRectangle(background,0,0, ClientSize.Width, ClientSize.Height);
 				AdjustPlayZoom();
 				AdjustPlayWindow();
 				AdjustLayerVisibility();
@@ -843,12 +861,15 @@ namespace TrafficApplication
 			// The drawer and both bitmaps are sized from the client area at this moment, so every
 			// paint assumes that size.
 			drawer = new Drawer(ClientRectangle);
+			FreeBitmaps();
 			mapBitmap = new System.Drawing.Bitmap(ClientSize.Width, ClientSize.Height);
 			mapGraphics = Graphics.FromImage(mapBitmap);
-			mapGraphics.FillRectangle(new SolidBrush(ColorIndex.Colors[3]),0,0, ClientSize.Width, ClientSize.Height);
 			incidentBitmap = new System.Drawing.Bitmap(ClientSize.Width, ClientSize.Height);
 			incidentGraphics = Graphics.FromImage(incidentBitmap);
-			incidentGraphics.FillRectangle(new SolidBrush(ColorIndex.Colors[3]),0,0, ClientSize.Width, ClientSize.Height);
+			using(SolidBrush background = new SolidBrush(ColorIndex.Colors[3])) {
+				mapGraphics.FillRectangle(background,0,0, ClientSize.Width, ClientSize.Height);
+				incidentGraphics.FillRectangle(background,0,0, ClientSize.Width, ClientSize.Height);
+			}
 			// Blinking starts only once the control has a parent.
 			incidentTimer.Enabled = true; //start the incident timer.
 		} //end OnParentChanged

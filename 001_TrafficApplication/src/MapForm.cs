@@ -148,9 +148,8 @@ namespace TrafficApplication
         {
             string name = Utility.GetFullPath( "map.bin" );
 
-            // OpenOrCreate does not truncate, so a shorter new map leaves trailing bytes from the
-            // previous file after the written data.
-            using ( FileStream fs = new FileStream( name, FileMode.OpenOrCreate) )
+            // Create truncates, so no bytes of a longer previous map stay after the new one.
+            using ( FileStream fs = new FileStream( name, FileMode.Create) )
             {
                 fs.Write( mapData, 0, mapData.Length );
             }
@@ -993,8 +992,8 @@ namespace TrafficApplication
         /// <param name="args"></param>
         private void IncidentClicked( object sender, MapControl.IncidentClickedEventArgs args )
         {
-            MessageListForm messageForm = new MessageListForm( this.incidents.Incidents, args.indices );
-            messageForm.ShowDialog();
+            using ( MessageListForm messageForm = new MessageListForm( this.incidents.Incidents, args.indices ) )
+                messageForm.ShowDialog();
         }
 
         #endregion event handlers

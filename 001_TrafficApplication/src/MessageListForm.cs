@@ -30,8 +30,8 @@ namespace TrafficApplication
 		/// <param name="indices">indexes of the messages to show</param>
 		public static void Show( ArrayList messages, ArrayList indices )
 		{
-			Form form = new MessageListForm( messages, indices );
-			form.ShowDialog();
+			using ( Form form = new MessageListForm( messages, indices ) )
+				form.ShowDialog();
 		}
 
 		/// <summary>

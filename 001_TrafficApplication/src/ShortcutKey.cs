@@ -27,6 +27,13 @@ namespace TrafficApplication
 		}
 
 		/// <summary>
+		/// Keys that are equal have the same value, so they hash alike.
+		/// </summary>
+		public override int GetHashCode(){
+			return value_;
+		}
+
+		/// <summary>
 		/// The public Equals has already checked null and exact type, so both arguments are
 		/// non-null here.
 		/// </summary>

@@ -45,6 +45,9 @@ namespace TrafficApplication {
 		[DllImport("CoreDll.DLL")]
 		private extern static int GetLastError();
 
+		[DllImport("CoreDll.DLL")]
+		private extern static int CloseHandle(IntPtr hObject);
+
 		/// <summary>
 		/// Returns the 20-byte device ID as Base64 (28 characters), or null when the call reports
 		/// an error.
@@ -80,16 +83,21 @@ namespace TrafficApplication {
 				{
 					throw new Exception("No File");
 				}
-				FileStream f = new FileStream(filename, FileMode.Open, FileAccess.Read);
-				BinaryReader reader = new BinaryReader(f);
-				bytes = new byte[f.Length];
-				// ReadBytes returns a new array, replacing the one allocated just above.
-				bytes = reader.ReadBytes((int)f.Length);
-				reader.Close();
-				f.Close();
+				using (FileStream f = new FileStream(filename, FileMode.Open, FileAccess.Read))
+				{
+					BinaryReader reader = new BinaryReader(f);
+					bytes = new byte[f.Length];
+					// ReadBytes returns a new array, replacing the one allocated just above.
+					bytes = reader.ReadBytes((int)f.Length);
+					reader.Close();
+					f.Close();
+				}
 			} 
 			catch (Exception)
-			{}
+			{
+				// A read that failed leaves no half-read record behind.
+				bytes = null;
+			}
 
 			return bytes;
 		}
@@ -111,10 +119,12 @@ namespace TrafficApplication {
 			try 
 			{
 				File.Delete(filename);
-				FileStream f = File.Create(filename);
-				f.Write(bytes, offset, length);
-				f.Flush();
-				f.Close();
+				using (FileStream f = File.Create(filename))
+				{
+					f.Write(bytes, offset, length);
+					f.Flush();
+					f.Close();
+				}
 				pass = true;
 			} 
 			catch (Exception)
@@ -154,11 +164,17 @@ namespace TrafficApplication {
 		public static bool CreateProcess(string ExeName, string CmdLine, ProcessInfo pi)
 		{
 			// Native code fills the handle and ID fields, so a record is needed even when the
-			// caller wants none.
+			// caller wants none; the handles in a record made here are closed again.
+			bool ownRecord = (pi == null);
 			if (pi == null) pi = new ProcessInfo();
 			byte[] myArray = new byte[128];
 			int x = CreateProcess(ExeName, CmdLine, IntPtr.Zero, IntPtr.Zero,
 				0, 0, IntPtr.Zero, IntPtr.Zero, myArray, pi);
+			if (x != 0 && ownRecord)
+			{
+				CloseHandle(pi.hProcess);
+				CloseHandle(pi.hThread);
+			}
 
 			bool returnBool = true;
 			if(x == 0)

@@ -1,7 +1,7 @@
 /*
  * Stand-in for coredll.dll, the handheld's system library, which a desktop lacks.
- * It holds only the four calls that TrafficApplication.Utility makes:
- * GetDeviceUniqueID, SystemParametersInfo, CreateProcess and GetLastError.
+ * It holds only the five calls that TrafficApplication.Utility makes:
+ * GetDeviceUniqueID, SystemParametersInfo, CreateProcess, CloseHandle and GetLastError.
  * The build compiles it with gcc and puts it beside the program as libcoredll.so and CoreDll.DLL.
  */
 #include <stdio.h>
@@ -89,6 +89,13 @@ int CreateProcess(const char *image_name, const char *command_line, void *proces
         process_info->process_id = (int)getpid();
         process_info->thread_id = 0;
     }
+    return 1;
+}
+
+/* CreateProcess hands out no handles, so there is nothing to close. */
+int CloseHandle(void *handle)
+{
+    (void)handle;
     return 1;
 }
 

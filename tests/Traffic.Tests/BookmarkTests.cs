@@ -88,11 +88,19 @@ namespace Traffic.Tests
                 Add(form, "Work", 2, false);
 
                                 Ui.AnswerMessageBoxes();
-                string renamed = null;
+                string renamed = null, refused = null;
                 Ui.When<EditBookmarks>(edit =>
                 {
                     ListBox list = Ui.Get<ListBox>(edit, "list");
                     list.SelectedIndex = 0;
+                    // Another bookmark's name is refused.
+                    Ui.When<RenameBookmark>(rename =>
+                    {
+                        rename.Name = "Work";
+                        rename.Close();
+                    });
+                    Ui.Click(edit, "myMenuMenuRename");
+                    refused = BookmarkManager.getManager().getBookmark(0).getName();
                     // A blank name is refused, then a new one taken.
                     Ui.When<RenameBookmark>(rename =>
                     {
@@ -114,7 +122,9 @@ namespace Traffic.Tests
                 });
                 Ui.Click(form, "mainMenu_MenuMyMapEdit");
 
-                Assert.Contains("You must enter a bookmark name.", Ui.MessageBoxes[0]);
+                Assert.Contains("already exists", Ui.MessageBoxes[0]);
+                Assert.Equal("Home", refused);
+                Assert.Contains("You must enter a bookmark name.", Ui.MessageBoxes[1]);
                 Assert.Equal("House", renamed);
                 MenuItem goTo = Ui.Get<MenuItem>(form, "mainMenu_MenuBookmarks");
                 Assert.Equal("Work", Assert.Single(goTo.MenuItems.Cast<MenuItem>()).Text);

@@ -79,7 +79,7 @@ namespace Traffic.Tests
         {
             using (LoopbackServer server = new LoopbackServer())
             {
-                server.Reply(new DialogBytes().Single(1, "City", 0, "Springfield", "Rivertown").Segment("Change City", TrafficComms.Message.MessageServiceMapResponse));
+                server.Reply(new DialogBytes().Single(1, "City", 2, "Springfield", "Rivertown", "Lakeside").Segment("Change City", TrafficComms.Message.MessageServiceMapResponse));
                 MapFileBuilder chosen = Program.City();
                 chosen.Id = 2;
                 server.Reply(new RawSegment(12, chosen.Build()), Program.Key("RIV", "K-RIV"));
@@ -88,17 +88,25 @@ namespace Traffic.Tests
                 {
                     MapForm form = app.Form;
                     Assert.Equal("Change City", Ui.Get<MenuItem>(form, "mainMenu_Refresh").Text);
+                    // A longer map cached before.
+                    File.WriteAllBytes(Utility.GetFullPath("map.bin"), Program.City().Add(MapFileBuilder.Symbol(USMapSupport.EntityType.SYMBOL_REGION_NAME, 700, 800, "Harbour")).Build());
+                    string offered = null;
                     Ui.When<TrafficApplication.DynamicDialog.DynamicDialog>(dialog =>
                     {
-                        // A combo is a list only: typed text chooses a city by its initial.
+                        // The server's choice is shown; a combo is a list only: typed text chooses
+                        // a city by its initial.
                         foreach (Control c in dialog.Controls)
                             if (c is ComboBox)
+                            {
+                                offered = c.Text;
                                 Ui.Type(c, "xR");
+                            }
                         Ui.Click(dialog, "miOK");
                     });
                     Ui.AnswerMessageBoxes();
                     Ui.Click(form, "mainMenu_Refresh");
                     Assert.True(Ui.Until(() => Program.Map(form).MapId == 2));
+                    Assert.Equal("Lakeside", offered);
 
                     // The request asked for the dialog; the answer chose the second city and was
                     // sent wrapped.
@@ -112,6 +120,7 @@ namespace Traffic.Tests
                     Assert.True(Ui.Get<MenuItem>(form, "mainMenu_MenuZoomIn").Enabled);
                 }
 
+                Assert.Equal(chosen.Build(), File.ReadAllBytes(Utility.GetFullPath("map.bin")));
                 SecuritySettings security = new SecuritySettings();
                 security.load();
                 Assert.Equal("RIV", security.CityCode);

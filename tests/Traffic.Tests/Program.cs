@@ -35,8 +35,7 @@ namespace Traffic.Tests
         }
 
         /// <summary>
-        /// A main form that, when disposed, also stops its map's blink timer, which would
-        /// otherwise go on ticking into the next test.
+        /// A main form, closed and disposed with the test.
         /// </summary>
         public sealed class Running : IDisposable
         {
@@ -48,8 +47,6 @@ namespace Traffic.Tests
             {
                 Form.Close();
                 Form.Dispose();
-                // Disposing takes the map off the form, which starts its timer again.
-                Map(Form).Paused = true;
             }
         }
 

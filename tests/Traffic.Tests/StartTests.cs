@@ -22,9 +22,10 @@ namespace Traffic.Tests
             preferences.Save();
 
             string shown = null;
+            MapForm form;
             using (Program.Running app = new Program.Running(new MapForm()))
             {
-                MapForm form = app.Form;
+                form = app.Form;
                 Ui.When<LegalNotice>(notice =>
                 {
                     shown = Ui.Get<TextBox>(notice, "tbText").Text;
@@ -42,6 +43,8 @@ namespace Traffic.Tests
                 Assert.False(Ui.Get<MenuItem>(form, "mainMenu_MenuMyMapSetHome").Enabled);
             }
 
+            // The closed program's map blinks no more.
+            Assert.True(Program.Map(form).Paused);
             preferences.Load();
             Assert.False(preferences.ShowDisclaimer);
         }

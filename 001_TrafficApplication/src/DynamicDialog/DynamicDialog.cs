@@ -241,6 +241,9 @@ namespace TrafficApplication.DynamicDialog
 			box.Location = new Point( MARGIN, y );
 			// Combo boxes take half the width, 110 pixels.
 			box.Width = ITEM_WIDTH/2;
+			// The box shares the dialog's binding context from the start: without it Mono binds the
+			// list only later, drops the selection set below and shows the first option.
+			box.BindingContext = this.BindingContext;
 			box.DataSource = dialogItem;
 			box.DisplayMember = "Title";
 			box.ValueMember = "Id";
